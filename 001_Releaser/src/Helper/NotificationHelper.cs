@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using ZENSANIA.DevExpressGenericDialogs.Helper;
+using Releaser.Model.Settings;
+using SystemInformations.SessionManager;
+using ZensaniaDataTransfer.DTO.Common;
+using MailSender;
+
+namespace Releaser.Helper
+{
+    public static class NotificationHelper
+    {
+        #region Methods
+
+        /// <summary>
+        /// Falls back to loading settings from disk when none are passed. A load failure is logged
+        /// and ends the call without throwing. logHelper may be null.
+        /// </summary>
+        public static void NotifyWithEmail(Settings settings, OperationResult result, LogHelper logHelper)
+        {
+            if (settings == null)
+            {
+                try
+                {
+                    settings = SettingsHelper.LoadSettings();
+                }
+                catch (Exception e)
+                {
+                    if (logHelper != null)
+                        logHelper.LogError("could not load settings. notification not send");
+                    return;
+                }
+            }
+
+            if(settings == null)return;
+            
+            // Receivers are separated by ';'. A send failure comes back through the error output
+            // and is logged, not thrown.
+            if (!EmailSender.SendMail(settings.NotificationSettings.EmailServerSettings,
+                    settings.NotificationSettings.NotificationReceivers.Split(';').ToList(),
+                    result.ToEmailMessage(), $"Releaser result on machine: {SessionVariables.Instance.WorkstationName}", out string error))
+            {
+                if (logHelper != null)
+                    logHelper.LogError($"failed sending notifcation message due to {error}");
+            }
+        }
+
+        #endregion
+    }
+}

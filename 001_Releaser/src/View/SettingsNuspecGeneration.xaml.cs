@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Releaser.View
+{
+    /// <summary>
+    /// Interaction logic for SettingsNuspecGeneration.xaml
+    /// </summary>
+    public partial class SettingsNuspecGeneration : UserControl
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Releaser.Annotations {
+    /// <summary>
+    /// Marker only, with no data; applies to methods and properties.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property)]
+    public sealed class AspDataFieldsAttribute : Attribute { }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Releaser.Annotations {
+    /// <summary>
+    /// Marker only, with no data; valid on methods alone.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class AssertionMethodAttribute : Attribute {
+        public AssertionMethodAttribute() { }
+    }
+}

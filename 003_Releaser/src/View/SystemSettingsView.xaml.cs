@@ -1,0 +1,70 @@
+using System.IO;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Xpf.Core;
+using DevExpress.Xpf.Dialogs;
+using DevExpress.Xpf.Editors;
+using Microsoft.Win32;
+using Releaser.Helper;
+using Releaser.ViewModel;
+
+namespace Releaser.View
+{
+    /// <summary>
+    ///     Interaction logic for SystemSettingsView.xaml
+    /// </summary>
+    public partial class SystemSettingsView
+    {
+        private readonly ViewModelLocator _locator = new();
+
+        public SystemSettingsView()
+        {
+            InitializeComponent();
+        }
+
+        private void OpenDirectoryPicker(object sender, RoutedEventArgs e)
+        {
+            if (e.Source is not ButtonEdit senderControl)
+                return;
+
+            // The prompt names the folder after the label of the enclosing layout item, or leaves
+            // that part empty outside one.
+            var settings = new DXFolderBrowserDialog
+            {
+                Description =
+                    $"Pick {(senderControl.Parent as DevExpress.Xpf.LayoutControl.LayoutItem)?.ActualLabel} folder",
+                SelectedPath = senderControl.Text,
+                ShowNewFolderButton = true
+            };
+
+            // This overwrites the SelectedPath set above only when the text names an existing
+            // directory; otherwise the raw text stays as the start path.
+            if (senderControl.Text != null && Directory.Exists(senderControl.Text))
+                settings.SelectedPath = senderControl.Text;
+
+            if (settings.ShowDialog() == true)
+                senderControl.Text = settings.SelectedPath;
+        }
+
+        private void PickSignToolPath_OnDefaultButtonClick(object sender, RoutedEventArgs e)
+        {
+            if (e.Source is not ButtonEdit senderControl)
+                return;
+
+            var settings = new OpenFileDialog
+            {
+                DefaultExt = "*.exe",
+                Filter = "Windows Signtool|signtool.exe",
+                Title = "Pick Signtool Path"
+            };
+
+            if (senderControl.Text != null && File.Exists(senderControl.Text))
+                settings.FileName = senderControl.Text;
+
+            // The picked path goes through ReplacementHelper.ReplaceVariables before it is stored,
+            // so the field does not hold the raw dialog result.
+            if (settings.ShowDialog() == true)
+                senderControl.Text = ReplacementHelper.ReplaceVariables(settings.FileName);
+        }
+    }
+}
