@@ -16,8 +16,6 @@ using VersionCompareSettings = Releaser.Model.Settings.VersionCompareSettings;
 
 namespace Releaser.Helper
 {
-    public record XdocToSave(XDocument Document, string Path);
-
     public static class NugetVersionSetter
     {
         #region Methods

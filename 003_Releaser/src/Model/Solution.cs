@@ -78,10 +78,4 @@ namespace Releaser.Model
         
         #endregion
     }
-
-    public class StartupArguments
-    {
-        [CommandLine.Option('p',"profile",Required =false,HelpText = "Name of the profile, to directly load it at startup")]
-        public string ProfileName { get; set; }
-    }
 }

@@ -17,6 +17,11 @@ namespace Releaser.View
     {
         private readonly ViewModelLocator _locator = new();
 
+        /// <summary>
+        /// Holds a window reference that nothing shown here assigns.
+        /// </summary>
+        private Window _oldOwner;
+
         public SystemSettingsView()
         {
             InitializeComponent();
