@@ -150,7 +150,7 @@ namespace FileManagementHelper
                                 Percent = proz,
                                 TotalEntries = totalEntries,
                                 CurrentEntry = currentEntry,
-                                Message = $"Compressing {percent}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
+                                Message = $"Compressing {proz}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
                                 ByteTotal = totalFileSize, 
                                 CurrentByte = totalBytesWritten
                             });
@@ -196,7 +196,7 @@ namespace FileManagementHelper
                                     Percent = proz,
                                     TotalEntries = totalEntries,
                                     CurrentEntry = currentEntry,
-                                    Message = $"Compressing {percent}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
+                                    Message = $"Compressing {proz}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
                                     ByteTotal = totalFileSize, 
                                     CurrentByte = totalBytesWritten
                                 });

@@ -62,7 +62,7 @@ namespace FileManagementHelper
                 // through, not wrapped in overall progress.
                 if (copyElements.Count() == 1 && copyElements.First() is FileToCopy file)
                 {
-                    CopyFile(file.SourcePath, string.IsNullOrWhiteSpace(file.Destination) ? destinationPath : file.Destination, compressorSettings?.RemoveSource ?? false, compressorSettings?.Overwrite ?? false, progress =>
+                    CopyFile(file.SourcePath, string.IsNullOrWhiteSpace(file.Destination) ? Path.Combine(destinationPath, Path.GetFileName(file.SourcePath)) : file.Destination, compressorSettings?.RemoveSource ?? false, compressorSettings?.Overwrite ?? false, progress =>
                     {
                         compressorSettings?.OnPercentCompleted?.Invoke(progress);
                     }, progress =>
@@ -87,7 +87,7 @@ namespace FileManagementHelper
                         CopyFile(
                             currentFileToCopy.SourcePath,
                             string.IsNullOrWhiteSpace(currentFileToCopy.Destination)
-                                ? destinationPath
+                                ? Path.Combine(destinationPath, Path.GetFileName(currentFileToCopy.SourcePath))
                                 : currentFileToCopy.Destination,
                             compressorSettings?.RemoveSource ?? false,
                             compressorSettings?.Overwrite ?? false,
@@ -109,7 +109,7 @@ namespace FileManagementHelper
                                         TotalEntries = overallElements,
                                         SingleElementProgress = progress,
                                         Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(currentFileToCopy.SourcePath)} overall " +
-                                                  $" overall {currentPercent}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)(overallTotaBytes / 1024 / 1024), 2)}MB)"
+                                                  $"{proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)(overallTotaBytes / 1024 / 1024), 2)}MB)"
                                     }
                                         );
                                     currentPercent = proz;
@@ -118,9 +118,9 @@ namespace FileManagementHelper
                             {
                                 compressorSettings?.OnByteWritten?.Invoke(progress);
                             });
-                        // The source is measured after CopyFile returns, so this assumes the
-                        // source file still exists at that point.
-                        currentByte += new FileInfo(currentFileToCopy.SourcePath).Length;
+                        // Size was taken when the element was made, so a moved source need not
+                        // exist any more at this point.
+                        currentByte += currentFileToCopy.Size;
                         currentElement++;
                     }
                     if (copyElement is DirectoryToCopy currentDirectoryToCopy)
@@ -130,9 +130,9 @@ namespace FileManagementHelper
                         var sourceSubDirectories = Directory.GetDirectories(currentDirectoryToCopy.SourceDirectory, "*.*", SearchOption.AllDirectories);
                         foreach (var subDirectory in sourceSubDirectories)
                         {
-                            // Subdirectories are always placed under destinationPath, while the
-                            // files below use the element's own Destination when one is set.
-                            Directory.CreateDirectory(subDirectory.Replace(currentDirectoryToCopy.SourceDirectory.AddTrailingSlashes(), destinationPath.AddTrailingSlashes()));
+                            // Subdirectories are placed like the files below: under the element's
+                            // own Destination when one is set, else under destinationPath.
+                            Directory.CreateDirectory(subDirectory.Replace(currentDirectoryToCopy.SourceDirectory.AddTrailingSlashes(), (string.IsNullOrWhiteSpace(currentDirectoryToCopy.Destination) ? destinationPath : currentDirectoryToCopy.Destination).AddTrailingSlashes()));
                         }
 
                         string[] sFiles = Directory.GetFiles(currentDirectoryToCopy.SourceDirectory, "*.*", SearchOption.AllDirectories);
@@ -164,7 +164,7 @@ namespace FileManagementHelper
                                             TotalEntries = overallElements,
                                             SingleElementProgress = progress,
                                             Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(sourceFile)} " +
-                                                      $"overall {currentPercent}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)(overallTotaBytes / 1024 / 1024), 2)}MB)"
+                                                      $"overall {proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)(overallTotaBytes / 1024 / 1024), 2)}MB)"
                                         }
                                         );
                                         currentPercent = proz;
@@ -175,9 +175,10 @@ namespace FileManagementHelper
                             {
                                 compressorSettings?.OnByteWritten?.Invoke(progress);
                             });
-                            currentByte += new FileInfo(sourceFile).Length;
+                            currentByte += new FileInfo(destFile).Length;
                             currentElement++;
                         }
+                        if (compressorSettings?.RemoveSource == true) Directory.Delete(currentDirectoryToCopy.SourceDirectory, true);
                     }
                 }
 
@@ -274,6 +275,7 @@ namespace FileManagementHelper
                     }
                 }
             }
+            if (moveFile) File.Delete(SourceFilePath);
         }
     }
 }

@@ -42,9 +42,9 @@ namespace FileManagementHelper
                 DecompressZip(zipfilePath, destinationPath, compressorSettings);
                 return new OperationResult();
             }
-            if (extension.EqualsAny(".7zip", ".7z", ".rar", ".tar.GZip", ".GZip", "LZip"))
+            if (extension.EqualsAny(".7zip", ".7z", ".rar", ".tar.GZip", ".GZip", ".LZip"))
             {
-                return new OperationResult($"Extension {extension} is not supported yet!");
+                return new OperationResult(false, $"Extension {extension} is not supported yet!");
             }
             return new OperationResult(false, "File not supported");
         }
@@ -158,7 +158,7 @@ namespace FileManagementHelper
                                 Percent = proz,
                                 TotalEntries = totalEntries,
                                 CurrentEntry = currentEntry,
-                                Message = $"Decompressing {percent}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
+                                Message = $"Decompressing {proz}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
                                 ByteTotal = totalFileSize, 
                                 CurrentByte = totalBytesWritten
                             });
@@ -204,7 +204,7 @@ namespace FileManagementHelper
                                     Percent = proz,
                                     TotalEntries = totalEntries,
                                     CurrentEntry = currentEntry,
-                                    Message = $"Decompressing {percent}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
+                                    Message = $"Decompressing {proz}% ({(totalBytesWritten / 1024 / 1024)}MB/{(totalFileSize / 1024 / 1024)}MB)",
                                     ByteTotal = totalFileSize, 
                                     CurrentByte = totalBytesWritten
                                 });
