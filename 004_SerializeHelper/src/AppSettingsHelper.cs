@@ -78,7 +78,7 @@ namespace SerializeHelper
         {
             try
             {
-                if (File.Exists(_filename) && NumberOfSettingsBackups != null && _backupSettingsType != BackupSettingsType.None)
+                if (File.Exists(_settingsPath + @"\" + _filename) && NumberOfSettingsBackups != null && _backupSettingsType != BackupSettingsType.None)
                 {
                     string datedFile = CreateDatedFile(_filename, _backupSettingsType);
 
@@ -87,7 +87,7 @@ namespace SerializeHelper
                         if (!Directory.Exists(Path.GetDirectoryName(datedFile)))
                             Directory.CreateDirectory(Path.GetDirectoryName(datedFile));
 
-                        File.Copy(_filename, datedFile);
+                        File.Copy(_settingsPath + @"\" + _filename, datedFile);
 
                         CleanupBackupFiles();
 
@@ -113,7 +113,7 @@ namespace SerializeHelper
                         }
                         break;
                     case SettingsFileType.Binary:
-                        var saveBinResult = new Serializer().SaveObjectToXml(settings, _settingsPath, _filename);
+                        var saveBinResult = new Serializer().SaveObjectToBinary(settings, _settingsPath, _filename);
                         if (!saveBinResult.Successful)
                         {
                             SaveSettingsFailed?.Invoke(saveBinResult.Exception);
@@ -149,13 +149,15 @@ namespace SerializeHelper
                             if (!exportXmlResult.Successful)
                             {
                                 ExportFailed?.Invoke(exportXmlResult.Exception);
+                                return;
                             }
                             break;
                         case SettingsFileType.Binary:
-                            var exportBinResult = new Serializer().SaveObjectToXml(settings, Path.GetDirectoryName(filename), Path.GetFileName(filename));
+                            var exportBinResult = new Serializer().SaveObjectToBinary(settings, Path.GetDirectoryName(filename), Path.GetFileName(filename));
                             if (!exportBinResult.Successful)
                             {
                                 ExportFailed?.Invoke(exportBinResult.Exception);
+                                return;
                             }
                             break;
                     }
@@ -164,7 +166,7 @@ namespace SerializeHelper
                 }
                 catch (Exception ex)
                 {
-                    SaveSettingsFailed?.Invoke(ex);
+                    ExportFailed?.Invoke(ex);
                 }
             }
         }
@@ -250,12 +252,12 @@ namespace SerializeHelper
                 case BackupSettingsType.Weekly:
                     return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyy}{GetWeekOfYear(DateTime.Now)}.bak");
                 case BackupSettingsType.EverySave:
-                    return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyyMMddhhmmss}.bak");
+                    return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyyMMddHHmmss}.bak");
                 case BackupSettingsType.None:
-                    return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyyMMddhhmmss}.bak");
+                    return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyyMMddHHmmss}.bak");
             }
 
-            return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyyMMddhhmmss}.bak");
+            return Path.Combine(_backupSettingsPath, $"{filenameWithoutExtension}-Backup-{DateTime.Now:yyyyMMddHHmmss}.bak");
         }
 
         private List<SettingsBackupFile> LoadBackupSettings()

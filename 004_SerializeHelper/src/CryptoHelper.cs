@@ -146,10 +146,10 @@ namespace SerializeHelper
                 {
                     using (CryptoStream cryptoStream = new CryptoStream(ms, customEncryption ?? _provider.CreateEncryptor(), CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(bytesToEncrypt, 0, bytesToEncrypt.Length);
+                        cryptoStream.Write(useCompression ? bytesToEncrypt.Compress() : bytesToEncrypt);
                     }
 
-                    encryptedBytes = useCompression ? ms.ToArray().Compress() : ms.ToArray();
+                    encryptedBytes = ms.ToArray();
                 }
 
                 return new OperationResult();

@@ -804,7 +804,7 @@ namespace SerializeHelper
             {              
                 XDocument doc = XDocument.Load(stream);
                 var matchingProps =
-                    doc.Descendants().Where(x => x.Parent == doc.FirstNode).ToList();
+                    doc.Descendants().Where(x => x.Parent == doc.Root).ToList();
                 foreach (XElement matchingProp in matchingProps)
                 {
                     try

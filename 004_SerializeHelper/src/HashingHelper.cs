@@ -55,7 +55,7 @@ namespace SerializeHelper
                         md5.TransformBlock(contentBytes, 0, contentBytes.Length, contentBytes, 0);
                 }
 
-                return BitConverter.ToString(md5.Hash).Replace("-", "").ToLower();
+                return BitConverter.ToString(md5.Hash ?? md5.ComputeHash(Array.Empty<byte>())).Replace("-", "").ToLower();
             }
         }
 
