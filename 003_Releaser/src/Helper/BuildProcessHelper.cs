@@ -1,10 +1,10 @@
 using AssemblyVersionChecker.Model;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Dialogs;
-using ZENSANIA.DevExpressGenericDialogs.Dialogs;
-using ZENSANIA.DevExpressGenericDialogs.Helper;
-using ZENSANIA.DevExpressGenericDialogs.Model;
-using ZensaniaDataTransfer.DTO.Common;
+using EAS.DevExpressGenericDialogs.Dialogs;
+using EAS.DevExpressGenericDialogs.Helper;
+using EAS.DevExpressGenericDialogs.Model;
+using EasDataTransfer.DTO.Common;
 using Ionic.Zip;
 using Ionic.Zlib;
 using Microsoft.Win32;
@@ -784,8 +784,8 @@ namespace Releaser.Helper
                 logHelper.AddLog($"Final Exit code from Nuget.exe was not 0 for Solution {solution.Name}. ({exitCode})",LogType.Warning);
                 if (ThreadingHelper.ShowDxMessageBox(
                         $"Exit code from Nuget.exe was not 0 for Solution {solution.Name}. ({exitCode}). Do you wish to cuntinue?",
-                        caption: "Warning", messageBoxButton: MessageBoxButton.YesNo,
-                        messageBoxImage: MessageBoxImage.Warning) != MessageBoxResult.Yes)
+                        title: "Warning", button: MessageBoxButton.YesNo,
+                        image: MessageBoxImage.Warning) != MessageBoxResult.Yes)
                 {
                     operationResult = new OperationResult(false, "Getting nuget packages not successful");
                     return false;

@@ -6,10 +6,10 @@ using System.Threading;
 using System.Windows;
 using DevExpress.Mvvm.Native;
 using DevExpress.Xpf.Core;
-using ZENSANIA.DevExpressGenericDialogs.Dialogs;
-using ZENSANIA.DevExpressGenericDialogs.Helper;
-using ZENSANIA.DevExpressGenericDialogs.Model;
-using ZensaniaDataTransfer.DTO.Releaser;
+using EAS.DevExpressGenericDialogs.Dialogs;
+using EAS.DevExpressGenericDialogs.Helper;
+using EAS.DevExpressGenericDialogs.Model;
+using EasDataTransfer.DTO.Releaser;
 using FileManagementHelper;
 using FileManagementHelper.Model;
 using Ionic.Zip;
@@ -250,7 +250,7 @@ namespace Releaser.Helper
                 {
                     Copier.CopyMoveFiles(filesToCopy.Select(x => new FileToCopy(x,
                             x.Replace(copyOperationSourceFolder.AddTrailingSlashes(), destinationPathWithSlash))),
-                        new CopyFilesSettings
+                        new CopyFileSettings
                         {
                             OnPercentCompleted = progress =>
                             {

@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
-using ZENSANIA.DevExpressGenericDialogs.Helper;
+using EAS.DevExpressGenericDialogs.Helper;
 using Releaser.Model.Settings;
 using SystemInformations.SessionManager;
-using ZensaniaDataTransfer.DTO.Common;
+using EasDataTransfer.DTO.Common;
 using MailSender;
 
 namespace Releaser.Helper

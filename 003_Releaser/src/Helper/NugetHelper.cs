@@ -59,7 +59,7 @@ namespace Releaser.Helper
 
             // Also reached when no earlier branch set a version, so an unexpected increment type
             // falls back to asking the user.
-            if (nugetSetting.VersionIncrementType == Model.Settings.NugetVersionIncrementType.ManualIncrement ||
+            if (nugetSetting.VersionIncrementType == Model.Settings.NugetVersionIncrementType.Ask ||
                 version == null)
             {
                 var inputDialog = new FormDialog("Nuget Version", "Please enter the Nuget Version to be published (eg. 1.0.0)");

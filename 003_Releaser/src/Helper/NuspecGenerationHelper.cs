@@ -4,10 +4,10 @@ using System.Linq.Expressions;
 using System.Xml.Linq;
 using Releaser.Model;
 using Releaser.Model.Settings;
-using ZENSANIA.DevExpressGenericDialogs.Helper;
+using EAS.DevExpressGenericDialogs.Helper;
 using System.Collections.Generic;
 using MoreLinq;
-using ZensaniaDataTransfer.DTO.Common;
+using EasDataTransfer.DTO.Common;
 using System.IO;
 
 namespace Releaser.Helper

@@ -1,7 +1,7 @@
 using DevExpress.Xpf.Core;
 using DevExpress.Mvvm.Native;
-using ZENSANIA.DevExpressGenericDialogs.Dialogs;
-using ZENSANIA.DevExpressGenericDialogs.Model;
+using EAS.DevExpressGenericDialogs.Dialogs;
+using EAS.DevExpressGenericDialogs.Model;
 using Ionic.Zip;
 using System;
 using System.Collections.Generic;
@@ -85,7 +85,7 @@ namespace Releaser.Helper
             SystemSettingsPath      = Path.Combine(AppDataPath);
             ProfilesArchivePath     = Path.Combine(AppDataPath, "ProfileArchive");
 
-            AppStateHelper          = new AppSettingsHelper<ApplicationState>(AppDataPath);
+            AppStateHelper          = new AppSettingsHelper<ApplicationState>(AppDataPath, SerializeHelper.Model.SettingsFileType.XML);
 
             // Only the profiles folder is created at startup. The backup and archive folders are
             // created when they are first used.

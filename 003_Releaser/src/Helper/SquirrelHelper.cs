@@ -6,10 +6,10 @@ using System.Linq;
 using System.Windows;
 using System.Xml.Linq;
 using DevExpress.Xpf.Core;
-using ZENSANIA.DevExpressGenericDialogs.Dialogs;
-using ZENSANIA.DevExpressGenericDialogs.Helper;
-using ZENSANIA.DevExpressGenericDialogs.Model;
-using ZensaniaDataTransfer.DTO.Common;
+using EAS.DevExpressGenericDialogs.Dialogs;
+using EAS.DevExpressGenericDialogs.Helper;
+using EAS.DevExpressGenericDialogs.Model;
+using EasDataTransfer.DTO.Common;
 using Releaser.Model.Settings;
 
 namespace Releaser.Helper
@@ -57,7 +57,7 @@ namespace Releaser.Helper
                 }
             }
 
-            if (settingsSquirrel.IncrementType == SqirrelVersionIncrementType.UseUserInput)
+            if (settingsSquirrel.IncrementType == SqirrelVersionIncrementType.Ask)
             {
                 // The overlay is hidden before the dialog so the window is usable, then shown
                 // again afterwards, whatever the user chose.

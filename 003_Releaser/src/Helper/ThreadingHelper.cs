@@ -4,8 +4,8 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using DevExpress.Xpf.Core;
-using ZENSANIA.DevExpressGenericDialogs.Dialogs;
-using ZENSANIA.DevExpressGenericDialogs.Helper;
+using EAS.DevExpressGenericDialogs.Dialogs;
+using EAS.DevExpressGenericDialogs.Helper;
 
 namespace Releaser.Helper
 {

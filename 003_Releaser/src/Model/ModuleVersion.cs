@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Releaser.Model
 {
@@ -15,6 +16,25 @@ namespace Releaser.Model
         public int Revision { get; set; }
 
         #endregion properties
+
+        public ModuleVersion()
+        {
+        }
+
+        /// <summary>
+        /// Reads a product version such as "1.2.3.4"; missing parts stay 0, and text after a
+        /// part's digits (as in "3-beta" or "4+sha") is ignored.
+        /// </summary>
+        public ModuleVersion(string productVersion)
+        {
+            var parts = (productVersion ?? string.Empty).Split('.')
+                .Select(x => int.TryParse(new string(x.Trim().TakeWhile(char.IsDigit).ToArray()), out var number) ? number : 0)
+                .ToArray();
+            Major = parts.ElementAtOrDefault(0);
+            Minor = parts.ElementAtOrDefault(1);
+            Build = parts.ElementAtOrDefault(2);
+            Revision = parts.ElementAtOrDefault(3);
+        }
 
         public object Clone()
         {

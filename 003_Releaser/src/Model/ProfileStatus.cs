@@ -13,5 +13,6 @@ namespace Releaser.Model
         LocalInvalid = 5,
         RemoteInvalid = 6,
         NewProfile = 7,
+        None = 8,
     }
 }

@@ -482,7 +482,7 @@ namespace Releaser.ViewModel
                     {
                         foreach (var solution in MainSettings.Solutions.Where(x => !string.IsNullOrWhiteSpace(x.CleanupPattern)))
                         {
-                            ThreadingHelper.ShowLoadingbar("Cleaning up solution " + solution.Name, loghelper: loghelper);
+                            ThreadingHelper.ShowLoadingbar("Cleaning up solution " + solution.Name, logHelper: loghelper);
 
                             // The match is checked on the path with the solution path removed.
                             // Example: with solution path C:\src and pattern "bin", the folder

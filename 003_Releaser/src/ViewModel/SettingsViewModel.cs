@@ -15,6 +15,7 @@ using Releaser.Helper;
 using Releaser.Model;
 using Releaser.Model.Settings;
 using Releaser.View;
+using Settings = Releaser.Model.Settings.Settings;
 using CharacterCasing = System.Windows.Controls.CharacterCasing;
 using MessageBox = DevExpress.Xpf.Core.DXMessageBox;
 

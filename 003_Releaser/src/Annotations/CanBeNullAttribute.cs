@@ -1,0 +1,10 @@
+using System;
+
+namespace Releaser.Annotations {
+    /// <summary>
+    /// Marker only, with no data: tells code-analysis tools the value is allowed to be null.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+                    AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event)]
+    public sealed class CanBeNullAttribute : Attribute { }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Releaser.Annotations {
+    /// <summary>
+    /// Marks the method that raises PropertyChanged for the property named by its argument.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute {
+        public NotifyPropertyChangedInvocatorAttribute() { }
+    }
+}
