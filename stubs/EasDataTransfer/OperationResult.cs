@@ -45,5 +45,8 @@ namespace EasDataTransfer.DTO.Common
         public bool IsException => Exception != null;
 
         public override string ToString() => string.IsNullOrEmpty(DetailedMessage) ? ShortMessage : $"{ShortMessage}\n{DetailedMessage}";
+
+        /// <summary>The result as the plain-text body of a notification mail.</summary>
+        public string ToEmailMessage() => $"Result: {(Successful ? "successful" : "failed")}\n\n{ToString()}";
     }
 }

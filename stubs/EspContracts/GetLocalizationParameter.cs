@@ -1,0 +1,14 @@
+// Stand-in for the maker's EspContracts library, which no package registry serves: only the members Releaser calls.
+namespace EspContracts.ModelWCF.ParameterClasses
+{
+    /// <summary>Parameters of a localization export from the localization service.</summary>
+    public class GetLocalizationParameter
+    {
+        /// <summary>The form the language table is exported in.</summary>
+        public enum LocalizationExportType
+        {
+            XmlWithoutText,
+            ModelWCF
+        }
+    }
+}
