@@ -8,7 +8,6 @@ using DevExpress.Mvvm.Native;
 using EAS.DevExpressGenericDialogs.Dialogs;
 using EAS.DevExpressGenericDialogs.Helper;
 using EAS.DevExpressGenericDialogs.Model;
-using EAS.DevExpressGenericDialogs.MVVMDialogs;
 using Releaser.Model.Settings;
 using Settings = Releaser.Model.Settings.Settings;
 

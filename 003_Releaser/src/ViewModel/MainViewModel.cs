@@ -1,6 +1,5 @@
 using DevExpress.Xpf.Core;
 using EAS.DevExpressGenericDialogs.Dialogs;
-using EAS.DevExpressGenericDialogs.Extensions;
 using EAS.DevExpressGenericDialogs.Helper;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;

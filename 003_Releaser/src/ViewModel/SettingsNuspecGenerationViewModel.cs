@@ -9,7 +9,6 @@ using System.Windows;
 using DevExpress.Xpf.Core;
 using EAS.DevExpressGenericDialogs.Dialogs;
 using EAS.DevExpressGenericDialogs.Helper;
-using EAS.DevExpressGenericDialogs.Interface;
 using EAS.DevExpressGenericDialogs.Model;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
@@ -17,9 +16,7 @@ using GalaSoft.MvvmLight.Messaging;
 using NuGet.Packaging;
 using Releaser.Helper;
 using Releaser.Model;
-using Releaser.Model.Messages;
 using Releaser.Model.Settings;
-using SquirrelReleaseHelper;
 
 #endregion
 
@@ -275,10 +272,10 @@ namespace Releaser.ViewModel
             var dependencyCheckList = dialog.AddCheckListBox(null,dependenciesByNuspec.OfType<object>().ToList(),null , null, 400, false,"NameWithOrigin");
 
             var result = dialog.ShowDialog();
-            // Only an explicit OK (true) adds items. Cancel or close (false or null) changes
+            // Only an explicit OK adds items. Cancel or close changes
             // nothing. Checked items are appended without comparing against dependencies already
             // in the list.
-            if (result.HasValue && result == true)
+            if (result == MessageBoxResult.OK)
                 Settings.NuspecDependencies.AddRange(dependencyCheckList.SelectedItems.OfType<NuspecDependency>());
             }
 

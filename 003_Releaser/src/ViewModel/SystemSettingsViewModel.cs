@@ -154,7 +154,7 @@ namespace Releaser.ViewModel
             // The value is the only field marked as necessary.
             var value = dialog.AddPathSelector("Value", PathSelectorType.Folder, pathVariable?.Value, "The value to be inserted", isNecessary: true, defaultWidth: 200);
 
-            if (dialog.ShowDialog() ==EAS.DevExpressGenericDialogs.Enum.DialogResult.OK)
+            if (dialog.ShowDialog() == MessageBoxResult.OK)
             {
                 // In modify mode the selected object itself is updated in place. Only a newly
                 // created variable is appended to the list.
