@@ -61,8 +61,8 @@ namespace Releaser.Model
         /// </summary>
         public Solution(string path)
         {
-            // GetDirectoryName returns the parent folder, so "C:\src\App" gives "C:\src".
-            Name = System.IO.Path.GetDirectoryName(path);
+            // The folder's own name, so "C:\src\App" gives "App".
+            Name = System.IO.Path.GetFileName(path);
             SolutionPath = path;
             SlnCompletePath = System.IO.Directory.GetFiles(path, "*.sln").FirstOrDefault();
             BuildConfiguration = "/p:Configuration=Release /p:Platform=\"Any CPU\" /m";

@@ -76,7 +76,7 @@ namespace Releaser.View
             // A save dialog lets the user name a log file that does not exist yet.
             var dialog = new SaveFileDialog
             {
-                DefaultExt = "*.nuspec",
+                DefaultExt = "*.log",
                 Filter = "Log File|*.log",
                 Title = "Select .log File"
             };

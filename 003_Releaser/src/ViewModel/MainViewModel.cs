@@ -1050,7 +1050,7 @@ namespace Releaser.ViewModel
         {
             // Example: project "App" produces a file name like
             // ReleaserLog-App-20240131-023015.log.
-            var filename = $"ReleaserLog-{MainSettings.Projectname}-{DateTime.Now:yyyyMMdd-hhmmss}.log";
+            var filename = $"ReleaserLog-{MainSettings.Projectname}-{DateTime.Now:yyyyMMdd-HHmmss}.log";
             var path = Path.Combine(SettingsHelper.LogPath, MainSettings.Projectname);
             if(!Directory.Exists(path))
             {

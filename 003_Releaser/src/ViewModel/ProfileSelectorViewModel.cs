@@ -452,6 +452,7 @@ namespace Releaser.ViewModel
                 // under a timestamped name. This copy has no overwrite flag, so if the archive
                 // name already exists (the same profile archived twice within one second), it
                 // throws and the local file is left untouched.
+                Directory.CreateDirectory(SettingsHelper.ProfilesArchivePath);
                 File.Copy(SelectedProfile.FullPath, Path.Combine(SettingsHelper.ProfilesArchivePath, $"{DateTime.Now:yyyyMMdd_HHmmss}-{SelectedProfile.Name}-ReplacedWithNewerShared.xml"));
                 File.Copy(SelectedProfile.RemoteFullPath, SelectedProfile.FullPath, true);
 

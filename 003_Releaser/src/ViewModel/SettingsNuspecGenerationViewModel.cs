@@ -418,9 +418,9 @@ namespace Releaser.ViewModel
                     }
                 else
                     {
-                    if (Settings.StaticNuspecFiles == null)
+                    if (Settings.NuspecDependencies == null)
                         {
-                        Settings.StaticNuspecFiles = new ObservableCollection<NuspecFile>();
+                        Settings.NuspecDependencies = new ObservableCollection<NuspecDependency>();
                         }
                     Settings.NuspecDependencies.Add(result);
                     }

@@ -100,7 +100,7 @@ namespace Releaser.Model.Settings
       }
     }
 
-    public string _nugetCliArguments { get; set; }
+    private string _nugetCliArguments;
 
     public string NugetCliArguments
     {

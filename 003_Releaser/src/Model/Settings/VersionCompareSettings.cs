@@ -84,9 +84,6 @@ namespace Releaser.Model.Settings
         _fixedProjectFileNamesForNugetSetterCsv = value;
         OnPropertyChanged();
         OnPropertyChanged(nameof(FixedProjectFileNamesForNugetSetterList));
-        // NugetsToIgnoreList does not depend on this string, so this notification only makes
-        // bindings re-read it.
-        OnPropertyChanged(nameof(NugetsToIgnoreList));
       }
     }
 
@@ -110,6 +107,7 @@ namespace Releaser.Model.Settings
         if (value == _nugetsToIgnoreCsv) return;
         _nugetsToIgnoreCsv = value;
         OnPropertyChanged();
+        OnPropertyChanged(nameof(NugetsToIgnoreList));
       }
     }
 
