@@ -26,6 +26,14 @@ namespace Releaser.View
             Title = "Profile Settings (" + _locator?.Main?.MainSettings?.Projectname + ")";
         }
 
+        /// <summary>
+        /// Closing this way counts as Cancel: the edited copy is dropped.
+        /// </summary>
+        private void OnCloseClick(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
         private void OpenDirectoryPicker(object sender, RoutedEventArgs e)
         {
             CommonDialogs.OpenDirectoryPicker(sender, e);

@@ -27,6 +27,14 @@ namespace Releaser.View
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Closing this way counts as Cancel: the edited copy is dropped.
+        /// </summary>
+        private void OnSettingsCloseClick(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
         private void OpenDirectoryPicker(object sender, RoutedEventArgs e)
         {
             if (e.Source is not ButtonEdit senderControl)

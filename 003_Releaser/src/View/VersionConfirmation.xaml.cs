@@ -17,5 +17,10 @@ namespace Releaser.View
             // puts true on top.
             DllVersionsGrid.ItemsSource = assemblyInfos.OrderByDescending(x => x.NeedsConfirmation);
         }
+
+        private void OnCloseClick(object sender, System.Windows.RoutedEventArgs e)
+        {
+            Close();
+        }
     }
 }

@@ -1,5 +1,12 @@
+using System;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using DevExpress.Xpf.Core;
+using DevExpress.Xpf.Grid;
+using Releaser.Model;
 using Releaser.ViewModel;
 
 namespace Releaser.View.Dialogs
@@ -14,6 +21,42 @@ namespace Releaser.View.Dialogs
         public NugetChangesDialog()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The row the user is on is the one the ignore / fix commands act on.
+        /// </summary>
+        private void GridControl_OnCurrentItemChanged(object sender, CurrentItemChangedEventArgs e)
+        {
+            _locator.NugetChangesDialog.SelectedChange = e.NewItem as NugetChange;
+        }
+
+        /// <summary>
+        /// Offers each project once; the empty entry shows all of them again.
+        /// </summary>
+        private void ProjectFilter_OnDropDownOpened(object sender, EventArgs e)
+        {
+            ProjectFilter.ItemsSource = new[] { "" }.Concat(_locator.NugetChangesDialog.Data?.Changes?.Select(x => x.Filename).Distinct() ?? Enumerable.Empty<string>()).ToList();
+        }
+
+        /// <summary>
+        /// Shows only the changes of the chosen project.
+        /// </summary>
+        private void Selector_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var project = ProjectFilter.SelectedItem as string;
+            ChangesGrid.View.Items.Filter = string.IsNullOrEmpty(project) ? null : x => (x as NugetChange)?.Filename == project;
+        }
+
+        /// <summary>
+        /// A failed apply cancels, which keeps the dialog open.
+        /// </summary>
+        private void OnOkayClick(object sender, RoutedEventArgs e)
+        {
+            var args = new CancelEventArgs();
+            _locator.NugetChangesDialog.OkayButtonCommand.Execute(args);
+            if (!args.Cancel)
+                Close();
         }
 
         private void OnKeyDown(object sender, KeyEventArgs e)
