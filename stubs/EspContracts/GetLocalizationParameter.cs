@@ -1,4 +1,6 @@
 // Stand-in for the maker's EspContracts library, which no package registry serves: only the members Releaser calls.
+using System;
+
 namespace EspContracts.ModelWCF.ParameterClasses
 {
     /// <summary>Parameters of a localization export from the localization service.</summary>
@@ -10,5 +12,10 @@ namespace EspContracts.ModelWCF.ParameterClasses
             XmlWithoutText,
             ModelWCF
         }
+
+        /// <summary>The product whose language table is exported.</summary>
+        public Guid ProductId { get; set; }
+
+        public LocalizationExportType ExportType { get; set; }
     }
 }
