@@ -28,8 +28,8 @@ namespace Releaser.Helper
     public static class BuildProcessHelper
     {
         /// <summary>
-        /// The version out parameter is only ever set to null here. The version read from the file
-        /// is stored on settings.VersionFromVersionPath instead.
+        /// The version out parameter gets the version read from the file (also kept on
+        /// settings.VersionFromVersionPath) when the run succeeds, and stays null otherwise.
         /// </summary>
         public static OperationResult Build(Settings settings, LogHelper logHelper, out ModuleVersion version)
         {
@@ -148,11 +148,10 @@ namespace Releaser.Helper
             }
 
             // Destinations for both pre and post build copies are gathered now for the same
-            // reason. If PreBuildCopyOperations is null, the whole chain is skipped and post build
-            // operations are not prompted for either. A cancelled dialog keeps the configured
+            // reason. A null list counts as empty. A cancelled dialog keeps the configured
             // path.
-            settings.CopyAndZipSettings.PreBuildCopyOperations?.Concat(settings.CopyAndZipSettings.PostBuildCopyOperations)
-                ?.ForEach(x =>
+            (settings.CopyAndZipSettings.PreBuildCopyOperations ?? new List<CopyOperation>()).Concat(settings.CopyAndZipSettings.PostBuildCopyOperations ?? new List<CopyOperation>())
+                .ForEach(x =>
                 {
                     if (x.AskForDestination)
                     {
@@ -168,10 +167,9 @@ namespace Releaser.Helper
                     }
                 });
 
-            // Zip destinations use the same rule as the copy destinations above, including the
-            // skip when the pre-build list is null.
-            settings.CopyAndZipSettings.PreBuildZipOperations?.Concat(settings.CopyAndZipSettings.PostBuildZipOperations)
-                ?.ForEach(x =>
+            // Zip destinations use the same rule as the copy destinations above.
+            (settings.CopyAndZipSettings.PreBuildZipOperations ?? new List<ZipOperation>()).Concat(settings.CopyAndZipSettings.PostBuildZipOperations ?? new List<ZipOperation>())
+                .ForEach(x =>
                 {
                     if (x.AskForDestination)
                     {
@@ -527,6 +525,7 @@ namespace Releaser.Helper
             // Reached only when every enabled step succeeded.
             ThreadingHelper.HideLoadingbar(true);
 
+            version = settings.VersionFromVersionPath;
             return new OperationResult();
         }
 
@@ -661,11 +660,11 @@ namespace Releaser.Helper
                             LoadUserProfile = true
                         }
                     };
-                    // Standard output is logged as Error. Standard error is not redirected, so the
+                    // Standard output is logged as detail. Standard error is not redirected, so the
                     // ErrorDataReceived handler never fires.
-                    process.OutputDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.Error); };
+                    process.OutputDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.InformationDetail); };
                     process.ErrorDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.Warning); };
-                    logHelper.AddLog(process?.StartInfo?.ToExecutionString("Loading Sourcecode"), LogType.Error);
+                    logHelper.AddLog(process?.StartInfo?.ToExecutionString("Loading Sourcecode"), LogType.InformationDetail);
                     process.Start();
                     // Output is read asynchronously. Without this, a full stdout pipe could block
                     // the child, and WaitForExit would never return.
@@ -718,11 +717,11 @@ namespace Releaser.Helper
             var exitCode = 0;
             ThreadingHelper.ShowLoadingbar($"Restoring Nugets for {solution.Name}");
             logHelper.AddLog($"Restoring Nugets for {solution.Name}");
-            // The configured CLI path is used when enabled. Otherwise the copy shipped in the
+            // nuget.exe in the configured CLI folder is used when enabled. Otherwise the one in the
             // NugetCLI folder next to the executable is used. If that cannot run, nuget.exe is
             // tried from PATH.
             var nugetPath = settings.NugetCliPathEnabled
-                ? ReplacementHelper.ReplaceWildcards(settings.NugetCliPath, settings)
+                ? Path.Combine(ReplacementHelper.ReplaceWildcards(settings.NugetCliPath, settings), "nuget.exe")
                 : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NugetCLI", "nuget.exe");
             if (!CanRunProgram(nugetPath))
             {
@@ -755,12 +754,12 @@ namespace Releaser.Helper
                     }
                 };
 
-                process.OutputDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.Error); };
+                process.OutputDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.InformationDetail); };
 
                 process.ErrorDataReceived += (sender, args) => { logHelper.AddLog(args.Data,LogType.Warning); };
 
                 logHelper.AddLog(
-                    $"Executing Nuget Restore with command: \"{process.StartInfo.FileName}\" {process.StartInfo.Arguments}", LogType.Error);
+                    $"Executing Nuget Restore with command: \"{process.StartInfo.FileName}\" {process.StartInfo.Arguments}", LogType.InformationDetail);
                 process.Start();
                 process.BeginOutputReadLine();
                 process.WaitForExit();
@@ -829,7 +828,7 @@ namespace Releaser.Helper
                     return false;
                 }
                 
-                logHelper.AddLog($"MSBuild call:{msBuildPath} {arguments}", LogType.Error);
+                logHelper.AddLog($"MSBuild call:{msBuildPath} {arguments}", LogType.InformationDetail);
                 var process = new Process
                 {
                     StartInfo = new ProcessStartInfo
@@ -843,7 +842,7 @@ namespace Releaser.Helper
                         LoadUserProfile = true
                     }
                 };
-                process.OutputDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.Error); };
+                process.OutputDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.InformationDetail); };
                 process.ErrorDataReceived += (sender, args) => { logHelper.AddLog(args.Data, LogType.Warning); };
                 process.Start();
                 process.BeginOutputReadLine();

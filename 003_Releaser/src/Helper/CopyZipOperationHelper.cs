@@ -246,12 +246,14 @@ namespace Releaser.Helper
                     .GetFiles(copyOperationSourceFolder, "*.*", SearchOption.AllDirectories).AsQueryable()
                     .FilterExcludes(copyOperation.ExcludesList).ToList();
 
+                // Copier returns a failure instead of throwing; it is rethrown so TryOperation retries and reports it.
                 TryOperation(() =>
                 {
-                    Copier.CopyMoveFiles(filesToCopy.Select(x => new FileToCopy(x,
+                    var copyResult = Copier.CopyMoveFiles(filesToCopy.Select(x => new FileToCopy(x,
                             x.Replace(copyOperationSourceFolder.AddTrailingSlashes(), destinationPathWithSlash))),
                         new CopyFileSettings
                         {
+                            Overwrite = copyOperation.Overwrite,
                             OnPercentCompleted = progress =>
                             {
                                 if (showProcess)
@@ -262,6 +264,7 @@ namespace Releaser.Helper
                                 }
                             }
                         });
+                    if (copyResult.Exception != null) throw copyResult.Exception;
                 }, settings.CopyAndZipSettings.CopyOperationRetries, logHelper);
             }
 
@@ -506,7 +509,7 @@ namespace Releaser.Helper
                         SourceFullFilePath = x,
                         FileVersion = GetFileVersion(x),
                         CreationDate = File.GetCreationTime(x),
-                        ModifyDate = File.GetLastAccessTime(x)
+                        ModifyDate = File.GetLastWriteTime(x)
                     });
                 });
             }
@@ -522,7 +525,7 @@ namespace Releaser.Helper
                     SourceFullFilePath = x,
                     FileVersion = GetFileVersion(x),
                     CreationDate = File.GetCreationTime(x),
-                    ModifyDate = File.GetLastAccessTime(x)
+                    ModifyDate = File.GetLastWriteTime(x)
                 });
             });
 

@@ -135,12 +135,9 @@ namespace Releaser.Helper
                 // WaitForExit without a timeout blocks until nuget.exe ends.
                 process.WaitForExit(); // wait till its done
 
-                // A non-zero exit code only aborts if some Exclamation entry already exists in the
-                // log. That may be from earlier work. Otherwise the loop goes on to the next step.
+                // A non-zero exit code aborts, so a failed pack is not pushed.
                 if (process.ExitCode != 0)
                 {
-                    if (logHelper.LogEntries.Any(x => x.Type == LogType.Exclamation))
-                    {
                         ThreadingHelper.HideLoadingbar(true);
                         logHelper.AddLog($"Exit code from Nuget.exe war not 0 when {kv.Key}. ({process.ExitCode})", LogType.Exclamation);
 
@@ -148,7 +145,6 @@ namespace Releaser.Helper
                             File.Delete(nugetFilePath);
 
                         return new OperationResult(false, $"Publishing Nuget {nugetSetting.Name} was not successful");
-                    }
                 }
             }
 

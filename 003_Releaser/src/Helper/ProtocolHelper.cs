@@ -21,8 +21,8 @@ namespace Releaser.Helper
     {
         /// <summary>
         /// Writes the text protocol and, when serialized content is selected, a JSON build info
-        /// file. Returns false on a missing output path, a failed JSON save or any exception;
-        /// operationResult is only given an exception on the catch path.
+        /// file. Returns false on a missing output path, a failed JSON save or any exception, with
+        /// operationResult telling the failure.
         /// </summary>
         public static bool GenerateProtocol(Settings settings, LogHelper logHelper, List<SingleFileInfo> sourceFileInfos, string buildUser, out OperationResult operationResult)
         {
@@ -37,6 +37,7 @@ namespace Releaser.Helper
                 if (string.IsNullOrWhiteSpace(protocolDestinationFile))
                 {
                     logHelper.AddLog("Output path not set for protocol!", LogType.Error);
+                    operationResult = new OperationResult(false, "Output path not set for protocol!");
                     return false;
                 }
 
@@ -70,7 +71,7 @@ namespace Releaser.Helper
                 var buildInfo = new BuildInfo(){
                     Created = DateTime.Now,
                     Name = settings.Projectname,
-                    ReleaserConfiguration = $"Releaser {Assembly.GetExecutingAssembly()?.GetName()?.Version?.ToString(3)} - {new ViewModelLocator().ProfileSelector?.SelectedProfile?.Name}",
+                    ReleaserConfiguration = $"Releaser {Assembly.GetExecutingAssembly()?.GetName()?.Version?.ToString(3)} - {SettingsHelper.SelectedProfile?.Name}",
                     Version = settings.VersionFromVersionPath?.ToString(),
                     WindowsUser = username,
                     WorkstationName = Environment.MachineName,
@@ -88,7 +89,7 @@ namespace Releaser.Helper
                     protocolContent += $"\n\n---------Version Information---------";
                     protocolContent += $"\nBuild Version = {buildInfo.Version}";
                     protocolContent += $"\nBuild Time = {buildInfo.Created:G}";
-                    protocolContent += $"\nUsed Releaser Configuration = {new ViewModelLocator().ProfileSelector?.SelectedProfile?.Name}";
+                    protocolContent += $"\nUsed Releaser Configuration = {SettingsHelper.SelectedProfile?.Name}";
                 }
 
                 if (protocolSettings.SelectedProtocolContent.Any(x => x == ProtocolContent.UserInformation))
@@ -135,6 +136,7 @@ namespace Releaser.Helper
                     if (!serializedJson.Successful)
                     {
                         logHelper.AddLog(serializedJson.Error, LogType.Error);
+                        operationResult = new OperationResult(false, serializedJson.Error);
                         return false;
                     }
                 }

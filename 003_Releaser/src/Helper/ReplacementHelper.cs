@@ -47,12 +47,10 @@ namespace Releaser.Helper
                 preventInfinitLoop = matches?.Any() ?? false;
                 matches?.ForEach(match =>
                 {
-                    // Lookup is by exact, case-sensitive name. The replacement uses the
-                    // upper-cased match, so a lower-case token that happens to be found is not
-                    // replaced.
+                    // Lookup is by exact, case-sensitive name, and the token is replaced as found.
                     var possibleVariable = all.FirstOrDefault(x => x.Name == match.Value.Replace("$", string.Empty));
                     if (possibleVariable != null)
-                        output = output?.Replace(match.Value.ToUpper() ?? string.Empty, possibleVariable.Value);
+                        output = output?.Replace(match.Value ?? string.Empty, possibleVariable.Value);
                 });
                 i++;
             }
@@ -100,7 +98,7 @@ namespace Releaser.Helper
             all.Add(new PathVariable(){
                 Name = "DATE",
                 Description = "Current DateTime",
-                Value = "yyyyMMdd-HHmm",
+                Value = "yyyyMMdd",
                 Origin = "Fixed"
             });
             all.Add(new PathVariable(){

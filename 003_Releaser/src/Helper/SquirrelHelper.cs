@@ -162,6 +162,7 @@ namespace Releaser.Helper
                     WorkingDirectory = packagesPath,
                     UseShellExecute = false,
                     RedirectStandardOutput = true,
+                    RedirectStandardError = true,
                     CreateNoWindow = true,
                     LoadUserProfile = true
 
@@ -170,17 +171,19 @@ namespace Releaser.Helper
             logHelper.AddLog($"Squirrel Command:\"{p?.StartInfo?.FileName}\" {arguments}", LogType.InformationDetail);
             p.OutputDataReceived += (sender, args) => { logHelper.AddLog(args?.Data, LogType.InformationDetail); };
             p.ErrorDataReceived += (sender, args) => { logHelper.AddLog(args?.Data, LogType.Error); };
+            var logEntriesBeforeSquirrel = logHelper.LogEntries.Count;
             p.Start();
             p.BeginOutputReadLine();
+            p.BeginErrorReadLine();
             p.WaitForExit();
 
-            // Failure here depends on any Error entry in the whole log, including ones written
-            // before this step, not just Squirrel's own output.
+            // Failure here depends on an Error entry from Squirrel's own error output, not on
+            // entries written before this step.
             if (p?.ExitCode != 0)
             {
                 // Some parameters for the Squirrel have not been understood propelry, this is normal. So Squirrel Errors do not throw
                 // If there was really an error, then it should become visible somehow while executing.
-                if (logHelper.LogEntries.Any(x=>x.Type == LogType.Error))
+                if (logHelper.LogEntries.Skip(logEntriesBeforeSquirrel).Any(x=>x.Type == LogType.Error))
                 {
                     ThreadingHelper.HideLoadingbar(true);
                     logHelper.AddLog($"Exit code from Squirrel.exe was not 0 when creating squirrel nuget. ({p.ExitCode})", LogType.Error);

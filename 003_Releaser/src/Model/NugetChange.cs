@@ -47,10 +47,10 @@ namespace Releaser.Model {
 
         /// <summary>
         /// Edits only the in-memory element; nothing happens when there is no element or it lacks a
-        /// Version attribute.
+        /// Version (project file) or version (packages.config) attribute.
         /// </summary>
         public void ApplyChange() {
-            XElement?.Attribute("Version")?.SetValue(BuildinfoVersion);
+            (XElement?.Attribute("Version") ?? XElement?.Attribute("version"))?.SetValue(BuildinfoVersion);
         }
 
         [NotifyPropertyChangedInvocator]
