@@ -27,21 +27,21 @@ namespace Releaser.Helper
                 catch (Exception e)
                 {
                     if (logHelper != null)
-                        logHelper.LogError("could not load settings. notification not send");
+                        logHelper.AddLog("could not load settings. notification not send", LogType.Error);
                     return;
                 }
             }
 
             if(settings == null)return;
             
-            // Receivers are separated by ';'. A send failure comes back through the error output
+            // Receivers are separated by ','. A send failure comes back through the error output
             // and is logged, not thrown.
-            if (!EmailSender.SendMail(settings.NotificationSettings.EmailServerSettings,
-                    settings.NotificationSettings.NotificationReceivers.Split(';').ToList(),
+            if (!EmailSender.SendMail(settings.EmailNotificationSettings.Server,
+                    settings.EmailNotificationSettings.EmailAdressesList,
                     result.ToEmailMessage(), $"Releaser result on machine: {SessionVariables.Instance.WorkstationName}", out string error))
             {
                 if (logHelper != null)
-                    logHelper.LogError($"failed sending notifcation message due to {error}");
+                    logHelper.AddLog($"failed sending notifcation message due to {error}", LogType.Error);
             }
         }
 

@@ -82,7 +82,12 @@ namespace AssemblyVersionChecker.Model
         }
 
         public string AssemblyName { get; set; }
+        [System.Xml.Serialization.XmlIgnore]
         public Version PreviousVersion { get; set; }
+        // System.Version has no setters, so XmlSerializer would store it as an empty element and read
+        // it back as 0.0; the XML carries it as text instead.
+        [System.Xml.Serialization.XmlElement("PreviousVersion")]
+        public string PreviousVersionText { get => PreviousVersion?.ToString(); set => PreviousVersion = string.IsNullOrEmpty(value) ? null : Version.Parse(value); }
         public string AssemblyPath { get; set; }
         [System.Xml.Serialization.XmlIgnore]
         public Version CurrentVersion { get; set; }
