@@ -47,10 +47,12 @@ namespace Releaser.Helper
                 preventInfinitLoop = matches?.Any() ?? false;
                 matches?.ForEach(match =>
                 {
-                    // Lookup is by exact, case-sensitive name, and the token is replaced as found.
+                    // Lookup is by exact, case-sensitive name, and the token is replaced as found. A
+                    // fixed token that came in through a variable gets its current value, not the
+                    // format shown in the list.
                     var possibleVariable = all.FirstOrDefault(x => x.Name == match.Value.Replace("$", string.Empty));
                     if (possibleVariable != null)
-                        output = output?.Replace(match.Value ?? string.Empty, possibleVariable.Value);
+                        output = output?.Replace(match.Value ?? string.Empty, possibleVariable.Origin == "Fixed" ? match.Value.ReplaceWildcards(settings) : possibleVariable.Value);
                 });
                 i++;
             }
