@@ -192,13 +192,16 @@ namespace DevExpress.Xpf.Editors
         }
     }
 
-    /// <summary>List box whose ItemsSource, SelectedItems, DisplayMember and SelectionMode can be bound.</summary>
+    /// <summary>List box whose ItemsSource, SelectedItem, SelectedItems, DisplayMember and SelectionMode can be bound.</summary>
     public class ListBoxEdit : ContentControl
     {
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable), typeof(ListBoxEdit),
             new PropertyMetadata(null, (d, e) => ((ListBoxEdit)d).OnItemsSourceChanged()));
 
         public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(IList), typeof(ListBoxEdit),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((ListBoxEdit)d).ApplySelection()));
+
+        public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(ListBoxEdit),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((ListBoxEdit)d).ApplySelection()));
 
         public static readonly DependencyProperty DisplayMemberProperty = DependencyProperty.Register(nameof(DisplayMember), typeof(string), typeof(ListBoxEdit),
@@ -221,6 +224,7 @@ namespace DevExpress.Xpf.Editors
                 if (_syncing) return;
                 _syncing = true;
                 SelectedItems = _list.SelectedItems.Cast<object>().ToList();
+                SelectedItem = _list.SelectedItem;
                 _syncing = false;
             };
         }
@@ -229,6 +233,13 @@ namespace DevExpress.Xpf.Editors
         {
             get => (IEnumerable)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
+        }
+
+        /// <summary>The (first) selected item; in a single-selection list it decides the selection when set.</summary>
+        public object SelectedItem
+        {
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
         }
 
         /// <summary>The selected items; a new list is handed back on each change of the selection.</summary>
@@ -263,7 +274,8 @@ namespace DevExpress.Xpf.Editors
         {
             if (_syncing) return;
             _syncing = true;
-            SelectionSync.Select(_list, _list.SelectedItems, SelectedItems, _list.SelectionMode != SelectionMode.Single);
+            var multiple = _list.SelectionMode != SelectionMode.Single;
+            SelectionSync.Select(_list, _list.SelectedItems, multiple || SelectedItem == null ? SelectedItems : new[] { SelectedItem }, multiple);
             _syncing = false;
         }
     }

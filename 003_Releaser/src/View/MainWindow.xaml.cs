@@ -108,6 +108,14 @@ namespace Releaser.View
             });
         }
 
+        /// <summary>
+        /// A changed selection of actions is an edit of the profile, which the view model stores.
+        /// </summary>
+        private void Actions_OnSourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            new ViewModelLocator().Main.SettingsChanged.Execute(null);
+        }
+
         private void MainWindow_OnUnloaded(object sender, RoutedEventArgs e)
         {
             

@@ -21,6 +21,7 @@ namespace Releaser.View
         public Settings()
         {
             InitializeComponent();
+            LanguageExportType.ItemsSource = System.Enum.GetValues(typeof(EspContracts.ModelWCF.ParameterClasses.GetLocalizationParameter.LocalizationExportType));
             // The null-conditional chain keeps a missing Main or MainSettings from throwing in the
             // constructor; the title then shows empty parentheses.
             Title = "Profile Settings (" + _locator?.Main?.MainSettings?.Projectname + ")";

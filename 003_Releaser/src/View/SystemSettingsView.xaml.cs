@@ -28,6 +28,15 @@ namespace Releaser.View
         }
 
         /// <summary>
+        /// Only OK hands the edited copy to the view model, which stores and saves it.
+        /// </summary>
+        private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            if (Result == MessageBoxResult.OK)
+                _locator.SystemSettings.OkButtonClick.Execute(e);
+        }
+
+        /// <summary>
         /// Closing this way counts as Cancel: the edited copy is dropped.
         /// </summary>
         private void OnSettingsCloseClick(object sender, RoutedEventArgs e)

@@ -2,7 +2,7 @@ using DevExpress.Xpf.Core;
 using EAS.DevExpressGenericDialogs.Dialogs;
 using EAS.DevExpressGenericDialogs.Helper;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using MoreLinq;

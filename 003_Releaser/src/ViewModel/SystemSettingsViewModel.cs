@@ -5,7 +5,7 @@ using EAS.DevExpressGenericDialogs.Dialogs;
 using EAS.DevExpressGenericDialogs.Helper;
 using EAS.DevExpressGenericDialogs.Model;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Releaser.Helper;
 using Releaser.Model.Settings;
 using MessageBoxButton = System.Windows.MessageBoxButton;
