@@ -46,9 +46,9 @@ public class SettingsNugetViewModel : ViewModelBase
     {
         get
         {
-            // When no publication list is present, the whole Settings object is replaced with a
-            // fresh one. The second check returns null if that object still has no list.
-            if (Settings?.NugetPublications == null)
+            // Only a missing Settings object is replaced with a fresh one (replacing the edited one
+            // would drop it). The second check returns null if there is still no list.
+            if (Settings == null)
                 Settings = new Releaser.Model.Settings.Settings(true);
 
             if (Settings?.NugetPublications == null)
