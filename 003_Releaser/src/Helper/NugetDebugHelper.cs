@@ -74,7 +74,8 @@ namespace Releaser.Helper
         {
             try
             {
-                foreach (var nuget in settings.NugetPublications)
+                // Also runs when the profile has no publications at all.
+                foreach (var nuget in settings.NugetPublications ?? new List<NugetPublicationSetting>())
                 {
                     nuget.ChangeWatcher?.Dispose();
                     nuget.ChangeWatcher = null;
