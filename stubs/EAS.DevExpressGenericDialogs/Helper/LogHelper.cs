@@ -60,8 +60,6 @@ namespace EAS.DevExpressGenericDialogs.Helper
                 _entries.Add(new LogEntry { Time = DateTime.Now, Type = type, Message = message });
         }
 
-        public void LogError(string message) => AddLog(message, LogType.Error);
-
         /// <summary>
         /// The messages, one per line. With filterByType only entries of the given types are
         /// included; otherwise all entries.
