@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using EAS.DevExpressGenericDialogs.Helper;
@@ -47,7 +48,23 @@ namespace Releaser.Tests
         }
 
         [Fact]
-        public void ZipFiles_WithContentFile_ListsEachFileWithItsLastWriteTime()
+        public void BlankExcludes_ExcludeNothing_InCopyAndZip()
+        {
+            var destination = Path.Combine(_root, "release");
+            var copy = new CopyOperation { Name = "Copy", SourceFolder = _source, DestinationPath = destination, Excludes = "" };
+            var zipFile = Path.Combine(_root, "out", "rel.zip");
+            var zip = new ZipOperation { Name = "Zip", SourceFolder = _source, DestinationFile = zipFile, Excludes = "" };
+
+            CopyZipOperationHelper.CopyFiles(copy, new LogHelper(), _settings);
+            CopyZipOperationHelper.ZipFiles(zip, new LogHelper(), _settings);
+
+            Assert.Equal(2, Directory.GetFiles(destination, "*", SearchOption.AllDirectories).Length);
+            using var archive = Ionic.Zip.ZipFile.Read(zipFile);
+            Assert.Equal(2, archive.Entries.Count(x => !x.IsDirectory));
+        }
+
+        [Fact]
+        public void ZipFiles_WithContentFile_BesideTheResolvedZip_ListsEachFileWithItsLastWriteTime()
         {
             var written = new DateTime(2020, 5, 17, 10, 30, 0);
             foreach (var file in Directory.GetFiles(_source, "*", SearchOption.AllDirectories))
@@ -56,7 +73,8 @@ namespace Releaser.Tests
                 File.SetLastAccessTime(file, new DateTime(2021, 1, 1));
             }
             var outDir = Path.Combine(_root, "out");
-            var operation = new ZipOperation { Name = "Zip", SourceFolder = _source, DestinationFile = Path.Combine(outDir, "rel.zip"), CreateZipContentFile = true };
+            _settings.PathVariables = new List<PathVariable> { new PathVariable { Name = "OUT", Value = _root } };
+            var operation = new ZipOperation { Name = "Zip", SourceFolder = _source, DestinationFile = Path.Combine("$OUT$", "out", "rel.zip"), CreateZipContentFile = true };
 
             CopyZipOperationHelper.ZipFiles(operation, new LogHelper(), _settings);
 

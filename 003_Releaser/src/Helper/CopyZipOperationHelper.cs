@@ -496,9 +496,9 @@ namespace Releaser.Helper
 
             var destinationFolder = ReplacementHelper.ReplaceWildcards(zipOperation.SourceFolder, settings);
             // The content file sits next to the zip, with ".zip" removed and ".content.xml"
-            // appended. For example, "out\rel.zip" becomes "out\rel.content.xml". This uses
-            // DestinationFile before wildcard replacement.
-            var fileName = zipOperation.DestinationFile.Replace(".zip", string.Empty)+".content.xml";
+            // appended. For example, "out\rel.zip" becomes "out\rel.content.xml". Like the zip, it
+            // uses DestinationFile after wildcard replacement.
+            var fileName = ReplacementHelper.ReplaceWildcards(zipOperation.DestinationFile, settings).Replace(".zip", string.Empty)+".content.xml";
             if (!string.IsNullOrWhiteSpace(destinationFolder) && Directory.Exists(destinationFolder))
             {
                 Directory.GetFiles(destinationFolder, "*.*", SearchOption.AllDirectories).ForEach(x =>
@@ -546,8 +546,9 @@ namespace Releaser.Helper
                             y.Replace("*", "").ToLowerInvariant())));
             }
 
-            new Serializer().SaveObjectToXml(new ZipFileContent {SingleFileInfos = fileList},
+            var saveResult = new Serializer().SaveObjectToXml(new ZipFileContent {SingleFileInfos = fileList},
                 Path.GetDirectoryName(fileName), Path.GetFileName(fileName));
+            if (!saveResult.Successful) throw saveResult.Exception;
             logHelper.AddLog($"Successfuly created content file", LogType.Detail);
         }
 

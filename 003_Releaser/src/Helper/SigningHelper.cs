@@ -46,15 +46,15 @@ namespace Releaser.Helper
                 var files = Directory.GetFiles(x.Path.ReplaceWildcards(settings), "*.*", SearchOption.AllDirectories).ToList().AsQueryable();
                 var fileTypes = x.FileTypesList;
                 // A folder with no type list signs only dll and exe files.
-                if (fileTypes == null)
+                if (fileTypes == null || !fileTypes.Any())
                 {
                     fileTypes = new List<string>();
                     fileTypes.Add("*.dll");
                     fileTypes.Add("*.exe");
                 }
-                // Excludes are a comma-separated string. A null value passes a null array to
-                // FilterExcludes.
-                var selectedFiles =files.FilterForType(fileTypes).FilterExcludes( x.Excludes?.Split(',')).ToList();
+                // Excludes are a comma-separated string; empty entries are dropped. A null value
+                // passes a null array to FilterExcludes.
+                var selectedFiles =files.FilterForType(fileTypes).FilterExcludes( x.Excludes?.Split(',', StringSplitOptions.RemoveEmptyEntries)).ToList();
                 if (x.OnlyUnsigned)
                 {
                     ThreadingHelper.ShowLoadingbar($"Checking if files are already signed ({x.Name})",null, logHelper);

@@ -25,9 +25,9 @@ namespace Releaser.Model {
         /// </summary>
         [XmlIgnore]
         public List<string>? ExcludesList {
-            // A null Excludes yields null, and entries are not trimmed: "a, b" gives "a" and " b",
-            // and "" gives one empty entry.
-            get => Excludes?.Split(',')
+            // A null Excludes yields null, and entries are not trimmed: "a, b" gives "a" and " b".
+            // Empty entries are dropped, so "" gives an empty list.
+            get => Excludes?.Split(',', StringSplitOptions.RemoveEmptyEntries)
                             .ToList();
             // An empty list stores "" rather than null.
             set => Excludes = string.Join(",", value);

@@ -26,7 +26,7 @@ namespace Releaser.Model
         [XmlIgnore]
         public List<string> ExcludesList
         {
-            get => Excludes?.Split(',').ToList();
+            get => Excludes?.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
             set => Excludes = string.Join(",", value);
         }
 

@@ -72,9 +72,9 @@ namespace Releaser.Model.Settings
     {
       get
       {
-        // Split keeps spaces and empty entries: "exe, dll," gives ["exe", " dll", ""]. A null
+        // Split keeps spaces and drops empty entries: "exe, dll," gives ["exe", " dll"]. A null
         // FileTypes gives a null list.
-        var l = FileTypes?.Split(',');
+        var l = FileTypes?.Split(',', StringSplitOptions.RemoveEmptyEntries);
         return l?.ToList();
       }
       // A null or empty list stores null rather than "", so reading back gives null. ["exe","dll"]
