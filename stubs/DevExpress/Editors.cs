@@ -266,6 +266,9 @@ namespace DevExpress.Xpf.Editors
             var syncing = _syncing;
             _syncing = true;
             _list.ItemsSource = ItemsSource;
+            // As WPF's own selectors do, a single selection that is not among the new items is dropped.
+            if (_list.SelectionMode == SelectionMode.Single && SelectedItem != null && !_list.Items.Contains(SelectedItem))
+                SetCurrentValue(SelectedItemProperty, null);
             _syncing = syncing;
             ApplySelection();
         }

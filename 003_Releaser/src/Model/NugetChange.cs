@@ -8,7 +8,9 @@ namespace Releaser.Model {
     /// One package reference whose version may be replaced by the version from the build info.
     /// </summary>
     public class NugetChange : INotifyPropertyChanged {
-        public bool ApplyUpdate { get; set; }
+        private bool _applyUpdate;
+
+        public bool ApplyUpdate { get => _applyUpdate; set { _applyUpdate = value; OnPropertyChanged(); } }
 
         public string BuildinfoVersion { get; }
 

@@ -167,8 +167,8 @@ public class SettingsNugetViewModel : ViewModelBase
                 return;
             _nugetApiKey = value;
             RaisePropertyChanged(() => NugetApiKey);
-            RefreshCommands();
             _isDirty = true;
+            RefreshCommands();
         }
     }
 

@@ -809,6 +809,7 @@ namespace Releaser.ViewModel
         {
             var operation = SelectedPreBuildCopyOperation.DeepClone();
             Settings.CopyAndZipSettings.PreBuildCopyOperations.Remove(SelectedPreBuildCopyOperation);
+            Settings.CopyAndZipSettings.PostBuildCopyOperations ??= new List<CopyOperation>();
             Settings.CopyAndZipSettings.PostBuildCopyOperations.Add(operation);
             Settings.UpdatePreBuildCopyOperations();
             Settings.UpdatePostBuildCopyOperations();
@@ -984,6 +985,7 @@ namespace Releaser.ViewModel
         {
             var operation = SelectedPreBuildZipOperation.DeepClone();
             Settings.CopyAndZipSettings.PreBuildZipOperations.Remove(SelectedPreBuildZipOperation);
+            Settings.CopyAndZipSettings.PostBuildZipOperations ??= new List<ZipOperation>();
             Settings.CopyAndZipSettings.PostBuildZipOperations.Add(operation);
             Settings.UpdatePreBuildZipOperations();
             Settings.UpdatePostBuildZipOperations();
@@ -1160,6 +1162,7 @@ namespace Releaser.ViewModel
         {
             var operation = SelectedPostBuildCopyOperation.DeepClone();
             Settings.CopyAndZipSettings.PostBuildCopyOperations.Remove(SelectedPostBuildCopyOperation);
+            Settings.CopyAndZipSettings.PreBuildCopyOperations ??= new List<CopyOperation>();
             Settings.CopyAndZipSettings.PreBuildCopyOperations.Add(operation);
             Settings.UpdatePreBuildCopyOperations();
             Settings.UpdatePostBuildCopyOperations();
@@ -1334,6 +1337,7 @@ namespace Releaser.ViewModel
         {
             var operation = SelectedPostBuildZipOperation.DeepClone();
             Settings.CopyAndZipSettings.PostBuildZipOperations.Remove(SelectedPostBuildZipOperation);
+            Settings.CopyAndZipSettings.PreBuildZipOperations ??= new List<ZipOperation>();
             Settings.CopyAndZipSettings.PreBuildZipOperations.Add(operation);
             Settings.UpdatePreBuildZipOperations();
             Settings.UpdatePostBuildZipOperations();
@@ -1512,6 +1516,7 @@ namespace Releaser.ViewModel
         {
             var operation = SelectedPreBuildShellExecution.DeepClone();
             Settings.ShellExecutionSettings.PreBuildExecutions.Remove(SelectedPreBuildShellExecution);
+            Settings.ShellExecutionSettings.PostBuildExecutions ??= new List<ShellExecution>();
             Settings.ShellExecutionSettings.PostBuildExecutions.Add(operation);
             Settings.UpdatePreBuildShellExecutions();
             Settings.UpdatePostBuildShellExecutions();
@@ -1687,6 +1692,7 @@ namespace Releaser.ViewModel
         {
             var operation = SelectedPostBuildShellExecution.DeepClone();
             Settings.ShellExecutionSettings.PostBuildExecutions.Remove(SelectedPostBuildShellExecution);
+            Settings.ShellExecutionSettings.PreBuildExecutions ??= new List<ShellExecution>();
             Settings.ShellExecutionSettings.PreBuildExecutions.Add(operation);
             Settings.UpdatePreBuildShellExecutions();
             Settings.UpdatePostBuildShellExecutions();

@@ -86,10 +86,8 @@ namespace EAS.DevExpressGenericDialogs.Model
 
         public string Path => ButtonEdit.Text;
 
-        /// <summary>The ';'-separated paths of the text; null when it is blank.</summary>
-        public List<string> Paths => string.IsNullOrWhiteSpace(Path)
-            ? null
-            : Path.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
+        /// <summary>The ';'-separated paths of the text; an empty list when it is blank.</summary>
+        public List<string> Paths => Path.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
     }
 
     /// <summary>A single choice (combo box or radio group) of a form dialog.</summary>
