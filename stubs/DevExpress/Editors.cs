@@ -137,14 +137,9 @@ namespace DevExpress.Xpf.Editors
 
     public class EditValueChangedEventArgs : RoutedEventArgs
     {
-        public EditValueChangedEventArgs(RoutedEvent routedEvent, object oldValue, object newValue) : base(routedEvent)
+        public EditValueChangedEventArgs(RoutedEvent routedEvent) : base(routedEvent)
         {
-            OldValue = oldValue;
-            NewValue = newValue;
         }
-
-        public object OldValue { get; }
-        public object NewValue { get; }
     }
 
     /// <summary>Check box whose EditValue follows IsChecked and raises EditValueChanged.</summary>
@@ -178,7 +173,7 @@ namespace DevExpress.Xpf.Editors
                 var isChecked = EditValue as bool?;
                 if (!Equals(IsChecked, isChecked))
                     IsChecked = isChecked;
-                RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent, e.OldValue, e.NewValue));
+                RaiseEvent(new EditValueChangedEventArgs(EditValueChangedEvent));
             }
         }
     }

@@ -26,13 +26,11 @@ namespace DevExpress.Xpf.Grid
 
     public class CurrentItemChangedEventArgs : RoutedEventArgs
     {
-        public CurrentItemChangedEventArgs(RoutedEvent routedEvent, object oldItem, object newItem) : base(routedEvent)
+        public CurrentItemChangedEventArgs(RoutedEvent routedEvent, object newItem) : base(routedEvent)
         {
-            OldItem = oldItem;
             NewItem = newItem;
         }
 
-        public object OldItem { get; }
         public object NewItem { get; }
     }
 
@@ -131,8 +129,7 @@ namespace DevExpress.Xpf.Grid
 
     /// <summary>
     /// Grid of ItemsSource rows, shown by its View (a TableView) under the view's search box.
-    /// ItemsSource, SelectedItem, SelectedItems and CurrentItem can be bound; SelectedItems gets a
-    /// new list on each change of the selection.
+    /// ItemsSource and SelectedItem can be bound; CurrentItemChanged tells of the focused row.
     /// </summary>
     [ContentProperty(nameof(Columns))]
     public class GridControl : ContentControl
@@ -143,12 +140,6 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty SelectedItemProperty = DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(GridControl),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((GridControl)d).OnSelectedItemChanged()));
 
-        public static readonly DependencyProperty SelectedItemsProperty = DependencyProperty.Register(nameof(SelectedItems), typeof(IList), typeof(GridControl),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((GridControl)d).ApplySelection()));
-
-        public static readonly DependencyProperty CurrentItemProperty = DependencyProperty.Register(nameof(CurrentItem), typeof(object), typeof(GridControl),
-            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((GridControl)d).OnCurrentItemChanged(e)));
-
         public static readonly RoutedEvent CurrentItemChangedEvent = EventManager.RegisterRoutedEvent(
             nameof(CurrentItemChanged), RoutingStrategy.Direct, typeof(CurrentItemChangedEventHandler), typeof(GridControl));
 
@@ -157,6 +148,7 @@ namespace DevExpress.Xpf.Grid
         private TableView _view;
         private AutoGenerateColumnsMode _autoGenerateColumns;
         private bool _syncing;
+        private object _currentItem;
 
         public GridControl()
         {
@@ -227,19 +219,6 @@ namespace DevExpress.Xpf.Grid
             set => SetValue(SelectedItemProperty, value);
         }
 
-        public IList SelectedItems
-        {
-            get => (IList)GetValue(SelectedItemsProperty);
-            set => SetValue(SelectedItemsProperty, value);
-        }
-
-        /// <summary>The focused row.</summary>
-        public object CurrentItem
-        {
-            get => GetValue(CurrentItemProperty);
-            set => SetValue(CurrentItemProperty, value);
-        }
-
         public event CurrentItemChangedEventHandler CurrentItemChanged
         {
             add => AddHandler(CurrentItemChangedEvent, value);
@@ -286,10 +265,7 @@ namespace DevExpress.Xpf.Grid
             if (_syncing || _view == null) return;
             _syncing = true;
             var multiple = _view.SelectionMode != DataGridSelectionMode.Single;
-            if (SelectedItems != null)
-                SelectionSync.Select(_view, _view.SelectedItems, SelectedItems, multiple);
-            else
-                SelectionSync.Select(_view, _view.SelectedItems, SelectedItem == null ? null : new[] { SelectedItem }, multiple);
+            SelectionSync.Select(_view, _view.SelectedItems, SelectedItem == null ? null : new[] { SelectedItem }, multiple);
             SelectedItem = _view.SelectedItem;
             _syncing = false;
         }
@@ -307,20 +283,15 @@ namespace DevExpress.Xpf.Grid
             if (_syncing) return;
             _syncing = true;
             SelectedItem = _view.SelectedItem;
-            SelectedItems = _view.SelectedItems.Cast<object>().ToList();
             _syncing = false;
         }
 
+        /// <summary>Tells of a change of the focused row.</summary>
         private void OnViewCurrentCellChanged(object sender, EventArgs e)
         {
-            CurrentItem = _view.CurrentItem;
-        }
-
-        private void OnCurrentItemChanged(DependencyPropertyChangedEventArgs e)
-        {
-            if (_view != null && _view.CurrentItem != e.NewValue)
-                _view.CurrentItem = e.NewValue;
-            RaiseEvent(new CurrentItemChangedEventArgs(CurrentItemChangedEvent, e.OldValue, e.NewValue));
+            if (Equals(_currentItem, _view.CurrentItem)) return;
+            _currentItem = _view.CurrentItem;
+            RaiseEvent(new CurrentItemChangedEventArgs(CurrentItemChangedEvent, _currentItem));
         }
     }
 }

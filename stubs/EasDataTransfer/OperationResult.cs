@@ -42,8 +42,6 @@ namespace EasDataTransfer.DTO.Common
 
         public Exception Exception { get; set; }
 
-        public bool IsException => Exception != null;
-
         public override string ToString() => string.IsNullOrEmpty(DetailedMessage) ? ShortMessage : $"{ShortMessage}\n{DetailedMessage}";
 
         /// <summary>The result as the plain-text body of a notification mail.</summary>

@@ -7,16 +7,14 @@ namespace FastDeepCloner
     /// <summary>Which members a clone copies.</summary>
     public enum FieldType
     {
-        PropertyInfo,
-        FieldInfo,
-        Both
+        PropertyInfo
     }
 
     public static class DeepCloner
     {
         /// <summary>
         /// A deep copy of the object graph. DeepCloner copies every field, which includes the
-        /// backing fields of all properties, so each fieldType gets a full copy.
+        /// backing fields of all properties.
         /// </summary>
         public static T Clone<T>(T objectToBeCloned, FieldType fieldType = FieldType.PropertyInfo) => objectToBeCloned.DeepClone();
     }

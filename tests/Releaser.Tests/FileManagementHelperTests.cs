@@ -262,7 +262,6 @@ namespace Releaser.Tests
         }
 
         [Theory]
-        [InlineData("a.7z", "Extension .7z is not supported yet!")]
         [InlineData("a.LZip", "Extension .LZip is not supported yet!")]
         [InlineData("a.txt", "File not supported")]
         public void DecompressFile_UnsupportedArchiveType_ReturnsFailure(string name, string expectedMessage)

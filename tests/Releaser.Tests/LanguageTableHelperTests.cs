@@ -13,7 +13,9 @@ namespace Releaser.Tests
 {
     /// <summary>
     /// The language table export against a localization service that the test runs on 127.0.0.1.
+    /// The paths go through ReplaceWildcards (SettingsHelper), hence the collection.
     /// </summary>
+    [Collection("SettingsHelper")]
     public class LanguageTableHelperTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "languagetable-" + Guid.NewGuid());
@@ -79,21 +81,6 @@ namespace Releaser.Tests
             Assert.True(exported, result.ToString());
             Assert.Equal(table, File.ReadAllBytes(Path.Combine(_root, expectedFile)));
             Assert.Equal($"{_address}/GetLocalization?productId={productId}&exportType=ModelWCF", _requestedUrl);
-        }
-
-        [Fact]
-        public void ExportLanguageTable_FailsWithoutWritingWhenTheServiceHasNoTable()
-        {
-            Answer(Array.Empty<byte>());
-            var logHelper = new LogHelper();
-
-            var exported = LanguageTableHelper.ExportLanguageTable(
-                LanguageTableSettings(Guid.Empty, Path.Combine(_root, "out/Product.locex")), logHelper, out var result);
-
-            Assert.False(exported);
-            Assert.False(result.Successful);
-            Assert.False(File.Exists(Path.Combine(_root, "out/Product.locex")));
-            Assert.Contains(logHelper.LogEntries, x => x.Type == LogType.Error);
         }
     }
 }

@@ -10,8 +10,10 @@ namespace Releaser.Tests
 {
     /// <summary>
     /// NuGet debugging on a temporary NuGet cache: NUGET_PACKAGES, which NuGet.Configuration
-    /// reads first, points at it.
+    /// reads first, points at it. The debug build folder path goes through ReplaceWildcards
+    /// (SettingsHelper), hence the collection.
     /// </summary>
+    [Collection("SettingsHelper")]
     public class NugetDebugHelperTests : IDisposable
     {
         private readonly string _root = Path.Combine(Path.GetTempPath(), "nugetdebug-" + Guid.NewGuid());
@@ -56,6 +58,19 @@ namespace Releaser.Tests
             }
         };
 
+        /// <summary>The file's text, or null while the watcher's copy still holds it.</summary>
+        private static string ReadUnlessBusy(string path)
+        {
+            try
+            {
+                return File.ReadAllText(path);
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+        }
+
         private static bool WaitFor(Func<bool> condition)
         {
             for (var i = 0; i < 100 && !condition(); i++)
@@ -79,7 +94,7 @@ namespace Releaser.Tests
 
             // A rebuild of the debug build reaches the cache through the watcher.
             File.WriteAllText(Path.Combine(_root, "debug/My.Package.dll"), "rebuilt debug");
-            Assert.True(WaitFor(() => File.ReadAllText(Path.Combine(lib, "My.Package.dll")) == "rebuilt debug"));
+            Assert.True(WaitFor(() => ReadUnlessBusy(Path.Combine(lib, "My.Package.dll")) == "rebuilt debug"));
 
             var disabled = NugetDebugHelper.DisableNugetDebugging(settings);
 

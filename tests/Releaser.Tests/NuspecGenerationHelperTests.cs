@@ -27,7 +27,8 @@ namespace Releaser.Tests
                 "<PackageReference Include=\"Serilog\" Version=\"2.10.0\" />" +
                 "<PackageReference Include=\"Central.Managed\" />" +
                 "</ItemGroup></Project>");
-            Write(Path.Combine("Lib", "Lib.csproj"),
+            // The library lies below the app, so the app's project file is read first.
+            Write(Path.Combine("App", "Lib", "Lib.csproj"),
                 "<Project><ItemGroup><PackageReference Include=\"Serilog\" Version=\"2.9.0\" /></ItemGroup></Project>");
             Write(Path.Combine("Legacy", "packages.config"),
                 "<packages>" +
@@ -56,7 +57,7 @@ namespace Releaser.Tests
                 (dependencies["Dapper"].Version, dependencies["Dapper"].TargetFramework, dependencies["Dapper"].Origin, dependencies["Dapper"].Source));
             Assert.Equal(("13.0.3", "App.csproj", PackageSource.ProjectFile),
                 (dependencies["Newtonsoft.Json"].Version, dependencies["Newtonsoft.Json"].Origin, dependencies["Newtonsoft.Json"].Source));
-            Assert.Contains(dependencies["Serilog"].Version, new[] { "2.10.0", "2.9.0" });
+            Assert.Equal("2.10.0", dependencies["Serilog"].Version);
         }
 
         [Fact]

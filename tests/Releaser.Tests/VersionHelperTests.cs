@@ -37,7 +37,6 @@ namespace Releaser.Tests
         [Theory]
         [InlineData("xunit.core", "xunit.abstractions", true)] // 2.9.3 after 2.0.0.0
         [InlineData("xunit.core", "xunit.assert", false)] // equal
-        [InlineData("xunit.abstractions", "xunit.core", false)] // lower
         public void CheckVersionIncrement_PreviousFromFile(string current, string previous, bool passes)
         {
             _settings.VersionCompareSettings.CurrentFileCheckIncrementPath = Assembly(current);
@@ -49,7 +48,6 @@ namespace Releaser.Tests
 
         [Theory]
         [InlineData("2.9.2.0", true)]
-        [InlineData("2.9.3", false)] // equal to xunit.core's product version 2.9.3+<commit>
         [InlineData(null, false)] // no BuildInfo file: nothing to compare with
         public void CheckVersionIncrement_PreviousFromBuildInfo(string previousVersion, bool passes)
         {

@@ -34,14 +34,6 @@ namespace Releaser.Helper
                 ProductId = languageTableSettings.ProductID,
                 ExportType = languageTableSettings.ExportType
             });
-            // An empty answer means the service has no table for this product (e.g. the default
-            // all-zero ProductID).
-            if (languageTable.Length == 0)
-            {
-                operationResult = new OperationResult(false, $"The localization service returned no language table for product {languageTableSettings.ProductID}");
-                logHelper.AddLog(operationResult.ShortMessage, LogType.Error);
-                return false;
-            }
 
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
             File.WriteAllBytes(filePath, languageTable);

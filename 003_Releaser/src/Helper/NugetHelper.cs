@@ -138,13 +138,13 @@ namespace Releaser.Helper
                 // A non-zero exit code aborts, so a failed pack is not pushed.
                 if (process.ExitCode != 0)
                 {
-                        ThreadingHelper.HideLoadingbar(true);
-                        logHelper.AddLog($"Exit code from Nuget.exe war not 0 when {kv.Key}. ({process.ExitCode})", LogType.Exclamation);
+                    ThreadingHelper.HideLoadingbar(true);
+                    logHelper.AddLog($"Exit code from Nuget.exe war not 0 when {kv.Key}. ({process.ExitCode})", LogType.Exclamation);
 
-                        if (File.Exists(nugetFilePath))
-                            File.Delete(nugetFilePath);
+                    if (File.Exists(nugetFilePath))
+                        File.Delete(nugetFilePath);
 
-                        return new OperationResult(false, $"Publishing Nuget {nugetSetting.Name} was not successful");
+                    return new OperationResult(false, $"Publishing Nuget {nugetSetting.Name} was not successful");
                 }
             }
 

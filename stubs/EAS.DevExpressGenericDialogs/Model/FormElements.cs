@@ -64,27 +64,27 @@ namespace EAS.DevExpressGenericDialogs.Model
     /// <summary>A password box of a form dialog.</summary>
     public class PasswordBoxFormElement
     {
+        private readonly PasswordBox _passwordBox;
+
         public PasswordBoxFormElement(PasswordBox passwordBox)
         {
-            PasswordBox = passwordBox;
+            _passwordBox = passwordBox;
         }
 
-        public PasswordBox PasswordBox { get; }
-
-        public string Password => PasswordBox.Password;
+        public string Password => _passwordBox.Password;
     }
 
     /// <summary>A path text box with a browse button of a form dialog.</summary>
     public class PathSelectorFormElement
     {
+        private readonly ButtonEdit _buttonEdit;
+
         public PathSelectorFormElement(ButtonEdit buttonEdit)
         {
-            ButtonEdit = buttonEdit;
+            _buttonEdit = buttonEdit;
         }
 
-        public ButtonEdit ButtonEdit { get; }
-
-        public string Path => ButtonEdit.Text;
+        public string Path => _buttonEdit.Text;
 
         /// <summary>The ';'-separated paths of the text; an empty list when it is blank.</summary>
         public List<string> Paths => Path.Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
@@ -106,15 +106,15 @@ namespace EAS.DevExpressGenericDialogs.Model
     /// <summary>A list of items to tick of a form dialog.</summary>
     public class CheckListBoxFormElement
     {
+        private readonly ListBox _listBox;
+
         public CheckListBoxFormElement(ListBox listBox)
         {
-            ListBox = listBox;
+            _listBox = listBox;
         }
 
-        public ListBox ListBox { get; }
-
         /// <summary>The ticked items.</summary>
-        public List<object> SelectedItems => ListBox.SelectedItems.Cast<object>().ToList();
+        public List<object> SelectedItems => _listBox.SelectedItems.Cast<object>().ToList();
     }
 
     public static class CollectionExtensions
