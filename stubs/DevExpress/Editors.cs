@@ -275,6 +275,14 @@ namespace DevExpress.Xpf.Editors
             var multiple = _list.SelectionMode != SelectionMode.Single;
             SelectionSync.Select(_list, _list.SelectedItems, multiple || SelectedItem == null ? SelectedItems : new[] { SelectedItem }, multiple);
             _syncing = false;
+            // A single selection bound in from an earlier list (a reopened dialog) is dropped too, once the
+            // binding has passed it in, so that the binding gets null.
+            if (!multiple && SelectedItem != null && _list.SelectedItem == null)
+                Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (SelectedItem != null && !_list.Items.Contains(SelectedItem))
+                        SetCurrentValue(SelectedItemProperty, null);
+                }));
         }
     }
 
