@@ -261,9 +261,6 @@ namespace DevExpress.Xpf.Editors
             var syncing = _syncing;
             _syncing = true;
             _list.ItemsSource = ItemsSource;
-            // As WPF's own selectors do, a single selection that is not among the new items is dropped.
-            if (_list.SelectionMode == SelectionMode.Single && SelectedItem != null && !_list.Items.Contains(SelectedItem))
-                SetCurrentValue(SelectedItemProperty, null);
             _syncing = syncing;
             ApplySelection();
         }
@@ -275,8 +272,9 @@ namespace DevExpress.Xpf.Editors
             var multiple = _list.SelectionMode != SelectionMode.Single;
             SelectionSync.Select(_list, _list.SelectedItems, multiple || SelectedItem == null ? SelectedItems : new[] { SelectedItem }, multiple);
             _syncing = false;
-            // A single selection bound in from an earlier list (a reopened dialog) is dropped too, once the
-            // binding has passed it in, so that the binding gets null.
+            // As WPF's own selectors do, a single selection that is not among the items (after the list
+            // changed, or bound in from an earlier list in a reopened dialog) is dropped. This waits
+            // until a binding has finished passing the value in, so that the binding gets null.
             if (!multiple && SelectedItem != null && _list.SelectedItem == null)
                 Dispatcher.BeginInvoke(new Action(() =>
                 {

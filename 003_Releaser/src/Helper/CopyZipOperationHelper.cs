@@ -396,7 +396,7 @@ namespace Releaser.Helper
             // The content list is built from the source files on disk, before and independently of
             // the zip. It is written even if saving the zip later fails.
             if (zipOperation.CreateZipContentFile)
-                CreateContentFile(zipOperation, settings, logHelper);
+                CreateContentFile(zipOperation, destinationFile, settings, logHelper);
             // An existing archive is opened and extended only when append is set and the file
             // existed. Otherwise a fresh archive is built and saved over the path.
             using (var zip = (zipOperation?.AppendToExistingZipfile ?? false) && destinationFileExists
@@ -489,16 +489,16 @@ namespace Releaser.Helper
         #endregion
 
         #region private methods
-        private static void CreateContentFile(ZipOperation zipOperation, Settings settings, LogHelper logHelper)
+        private static void CreateContentFile(ZipOperation zipOperation, string destinationFile, Settings settings, LogHelper logHelper)
         {
             logHelper.AddLog($"Starting to create content file",LogType.Detail);
             var fileList = new List<SingleFileInfo>();
 
             var destinationFolder = ReplacementHelper.ReplaceWildcards(zipOperation.SourceFolder, settings);
             // The content file sits next to the zip, with ".zip" removed and ".content.xml"
-            // appended. For example, "out\rel.zip" becomes "out\rel.content.xml". Like the zip, it
-            // uses DestinationFile after wildcard replacement.
-            var fileName = ReplacementHelper.ReplaceWildcards(zipOperation.DestinationFile, settings).Replace(".zip", string.Empty)+".content.xml";
+            // appended. For example, "out\rel.zip" becomes "out\rel.content.xml". It takes the zip's
+            // resolved path, so a time token gives both files the same value.
+            var fileName = destinationFile.Replace(".zip", string.Empty)+".content.xml";
             if (!string.IsNullOrWhiteSpace(destinationFolder) && Directory.Exists(destinationFolder))
             {
                 Directory.GetFiles(destinationFolder, "*.*", SearchOption.AllDirectories).ForEach(x =>
