@@ -12,7 +12,7 @@ namespace SerializeHelper
         static readonly byte[] IV = System.Text.ASCIIEncoding.ASCII.GetBytes("IVCHANGE");
         static readonly byte[] Key = System.Text.ASCIIEncoding.ASCII.GetBytes("CHANGEME");
 
-        static DESCryptoServiceProvider _provider => new DESCryptoServiceProvider()
+        static readonly DESCryptoServiceProvider _provider = new DESCryptoServiceProvider()
         {
             Key = Key,
             IV = IV,

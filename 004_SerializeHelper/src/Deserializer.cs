@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -128,7 +129,7 @@ namespace SerializeHelper
                         var node = xDoc.SelectSingleNode("//" + specificNode);
                         if (node != null)
                         {
-                            var xSerializer = new XmlSerializer(typeof(T), new XmlRootAttribute(specificNode));
+                            var xSerializer = RootSerializer(typeof(T), specificNode);
                             objectToRead = (T)xSerializer.Deserialize(new XmlNodeReader(node));
                         }
                         streamReader.Close();
@@ -248,7 +249,7 @@ namespace SerializeHelper
                         var node = xDoc.SelectSingleNode("//" + specificNode);
                         if (node != null)
                         {
-                            var xSerializer = new XmlSerializer(typeof(T), new XmlRootAttribute(specificNode));
+                            var xSerializer = RootSerializer(typeof(T), specificNode);
                             objectToRead = (T)xSerializer.Deserialize(new XmlNodeReader(node));
                         }
                         streamReader.Close();
@@ -394,7 +395,7 @@ namespace SerializeHelper
                         var node = xDoc.SelectSingleNode("//" + specificNode);
                         if (node != null)
                         {
-                            var xSerializer = new XmlSerializer(typeof(T), new XmlRootAttribute(specificNode));
+                            var xSerializer = RootSerializer(typeof(T), specificNode);
                             objectToRead = (T)xSerializer.Deserialize(new XmlNodeReader(node));
                         }
                         streamReader.Close();
@@ -582,7 +583,7 @@ namespace SerializeHelper
             try
             {
                 File.Move(filePath, newFilename);
-                var contents = File.ReadAllText(newFilename);
+                var contents = File.ReadAllText(newFilename, DetectEncoding(newFilename));
                 File.WriteAllText(filePath, contents, targetEncoding ?? Encoding.Unicode);
                 if (!backupFile)
                     File.Delete(newFilename);
@@ -590,6 +591,8 @@ namespace SerializeHelper
             }
             catch (Exception ex)
             {
+                if (!File.Exists(filePath) && File.Exists(newFilename))
+                    File.Move(newFilename, filePath);
                 return new OperationResult(ex, false);
             }
         }
@@ -676,7 +679,7 @@ namespace SerializeHelper
                 returnParameter = new SerializeHelperReturnParameter(false, new FileNotFoundException().Message);
                 return defaultValue;
             }
-            using (FileStream fs = File.Open(path, FileMode.Open))
+            using (FileStream fs = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 var obj = OpenObjectFromXmlStreamGeneric<T>(fs,out returnParameter, options, defaultValue);
                 return obj;
@@ -726,7 +729,7 @@ namespace SerializeHelper
                             {
                                 if (matchingProp.HasElements)
                                 {                                     
-                                    var serializer = new XmlSerializer(propertyInfo.PropertyType, new XmlRootAttribute(matchingProp.Name.LocalName));
+                                    var serializer = RootSerializer(propertyInfo.PropertyType, matchingProp.Name.LocalName);
                                     using (TextReader streamReader = new StringReader(matchingProp.ToString()))
                                     {
                                         var sProp = serializer.Deserialize(streamReader);
@@ -771,7 +774,7 @@ namespace SerializeHelper
                 return defaultValue;
             }
 
-            using (FileStream fs = File.Open(path, FileMode.Open))
+            using (FileStream fs = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
                 var list = OpenListFromXmlStreamGeneric<T>(fs, out returnParameter,options, defaultValue);
                 return list;
@@ -837,6 +840,14 @@ namespace SerializeHelper
 
 
         #region StringHelper
+
+        // XmlSerializer builds a new assembly for each instance made with an XmlRootAttribute: one per type and root is kept.
+        private static readonly ConcurrentDictionary<(Type, string), XmlSerializer> RootSerializers = new ConcurrentDictionary<(Type, string), XmlSerializer>();
+
+        private static XmlSerializer RootSerializer(Type type, string root)
+        {
+            return RootSerializers.GetOrAdd((type, root), key => new XmlSerializer(key.Item1, new XmlRootAttribute(key.Item2)));
+        }
 
         private static Stream GenerateStreamFromString(string s)
         {

@@ -43,7 +43,7 @@ namespace SerializeHelper
                     var filePath = files[i];
 
                     // hash path
-                    var relativePath = filePath.Substring(path.Length + 1);
+                    var relativePath = Path.GetRelativePath(path, filePath);
                     var pathBytes = Encoding.UTF8.GetBytes(relativePath.ToLower());
                     md5.TransformBlock(pathBytes, 0, pathBytes.Length, pathBytes, 0);
 

@@ -97,12 +97,13 @@ namespace Releaser.Tests
         public void DetectEncoding_ReadsDeclaration_OverrideEncodingRewritesAsUnicode()
         {
             var file = Path.Combine(_dir, "enc.xml");
-            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"iso-8859-1\"?><Sample><Name>x</Name></Sample>", Encoding.Latin1);
+            File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"iso-8859-1\"?><Sample><Name>Müller</Name></Sample>", Encoding.Latin1);
             Assert.Equal(Encoding.Latin1.CodePage, _deserializer.DetectEncoding(file).CodePage);
 
             Assert.True(_deserializer.OverrideEncoding(file, backupFile: true).Successful);
 
             Assert.Equal(Encoding.Unicode.CodePage, _deserializer.DetectEncoding(file).CodePage);
+            Assert.Contains("<Name>Müller</Name>", File.ReadAllText(file)); // read as Latin-1, not as UTF-8
             Assert.Equal(Encoding.Unicode.CodePage, _deserializer.DetectEncoding(File.ReadAllBytes(file)).CodePage);
             Assert.True(File.Exists(Path.Combine(_dir, "enc.backup.xml")));
         }
@@ -119,7 +120,9 @@ namespace Releaser.Tests
             // A comment before the root element must not hide the entries.
             var file = Path.Combine(_dir, "list.xml");
             File.WriteAllText(file, $"<!-- export --><List><Entry>{item}</Entry><Entry>{item}</Entry></List>");
-            var list = Deserializer.OpenListFromXmlGeneric<Sample>(file, out result, options);
+            List<Sample> list;
+            using (File.Open(file, FileMode.Open, FileAccess.Read, FileShare.Read)) // another reader holds the file
+                list = Deserializer.OpenListFromXmlGeneric<Sample>(file, out result, options);
             Assert.True(result.Successful);
             Assert.Equal(2, list.Count);
             AssertSample(list[1]);
@@ -227,6 +230,7 @@ namespace Releaser.Tests
             // Folder: relative path (lower case) and content of each file.
             Assert.Equal(Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("a.txtabc"))).ToLower(), HashingHelper.CalculateMD5ForFolder(_dir));
             Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", HashingHelper.CalculateMD5ForFolder(empty));
+            Assert.Equal(HashingHelper.CalculateMD5ForFolder(_dir), HashingHelper.CalculateMD5ForFolder(_dir + Path.DirectorySeparatorChar));
         }
 
         [Fact]
