@@ -414,7 +414,7 @@ namespace Releaser.Model.Settings
     /// </summary>
     public void UpdateSolutions()
     {
-      // Clearing happens in place, so any other holder of these same list instances sees them
+      // ProjectsToCompile is cleared in place, so any other holder of that list instance sees it
       // emptied too.
       if (this.ProjectsToCompile != null)
       {
@@ -423,9 +423,9 @@ namespace Releaser.Model.Settings
 
       if (this.Solutions != null)
       {
-        // Solutions is emptied before reassignment; when Profile is null it stays as an empty list
-        // instead of being replaced.
-        this.Solutions.Clear();
+        // Solutions gets a new empty list before reassignment, so a profile list it shared is not
+        // emptied; when Profile is null it stays as that empty list.
+        this.Solutions = new List<Solution>();
       }
 
       if (this.Profile != null)

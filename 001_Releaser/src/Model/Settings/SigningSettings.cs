@@ -32,7 +32,7 @@ namespace Releaser.Model.Settings
     /// <summary>
     /// Gets or sets the signing time.
     /// </summary>
-    public SigningTime SigningTime { get; set; } = SigningTime.BeforeBuild;
+    public SigningTime SigningTime { get; set; } = SigningTime.Build;
 
     /// <summary>
     /// The to string.
@@ -78,7 +78,7 @@ namespace Releaser.Model.Settings
     /// <summary>
     /// Gets or sets the signing time.
     /// </summary>
-    public SigningTime SigningTime { get; set; } = SigningTime.BeforeBuild;
+    public SigningTime SigningTime { get; set; } = SigningTime.Build;
 
     /// <summary>
     /// Gets or sets a value indicating whether only unsigned.
