@@ -109,7 +109,7 @@ namespace FileManagementHelper
                                         TotalEntries = overallElements,
                                         SingleElementProgress = progress,
                                         Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(currentFileToCopy.SourcePath)} overall " +
-                                                  $"{proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)(overallTotaBytes / 1024 / 1024), 2)}MB)"
+                                                  $"{proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)overallTotaBytes / 1024 / 1024, 2)}MB)"
                                     }
                                         );
                                     currentPercent = proz;
@@ -164,7 +164,7 @@ namespace FileManagementHelper
                                             TotalEntries = overallElements,
                                             SingleElementProgress = progress,
                                             Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(sourceFile)} " +
-                                                      $"overall {proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)(overallTotaBytes / 1024 / 1024), 2)}MB)"
+                                                      $"overall {proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)overallTotaBytes / 1024 / 1024, 2)}MB)"
                                         }
                                         );
                                         currentPercent = proz;
@@ -252,7 +252,7 @@ namespace FileManagementHelper
                             CurrentByte = totalBytes,
                             ByteTotal = fileLength,
                             Percent = prozRounded,
-                            Message = (moveFile ? "Moving" : "Copying") + $" {Path.GetFileName(SourceFilePath)} {prozRounded}% ({Math.Round((decimal)(totalBytes / 1024 / 1024), 2)}MB/{Math.Round((decimal)(fileLength / 1024 / 1024), 2)}MB)"
+                            Message = (moveFile ? "Moving" : "Copying") + $" {Path.GetFileName(SourceFilePath)} {prozRounded}% ({Math.Round((decimal)totalBytes / 1024 / 1024, 2)}MB/{Math.Round((decimal)fileLength / 1024 / 1024, 2)}MB)"
                         };
                         // The percent callback fires only when the rounded percent goes up, while
                         // bytesWritten fires for every block.
