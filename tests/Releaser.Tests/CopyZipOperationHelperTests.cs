@@ -64,6 +64,22 @@ namespace Releaser.Tests
         }
 
         [Fact]
+        public void ZipFiles_AppendWithOverwriteOn_ExtendsTheExistingZip()
+        {
+            var zipFile = Path.Combine(_root, "out", "rel.zip");
+            var extra = Path.Combine(_root, "extra.txt");
+            File.WriteAllText(extra, "extra");
+            CopyZipOperationHelper.ZipFiles(new ZipOperation { Name = "Zip", SourceFolder = _source, DestinationFile = zipFile }, new LogHelper(), _settings);
+
+            var append = new ZipOperation { Name = "Append", DestinationFile = zipFile, AppendToExistingZipfile = true, SourceFiles = new List<string> { extra } };
+            Assert.True(append.Overwrite); // the default
+            CopyZipOperationHelper.ZipFiles(append, new LogHelper(), _settings);
+
+            using var archive = Ionic.Zip.ZipFile.Read(zipFile);
+            Assert.Equal(new[] { "app.config", "extra.txt", "lib.txt" }, archive.Entries.Where(x => !x.IsDirectory).Select(x => Path.GetFileName(x.FileName)).OrderBy(x => x).ToArray());
+        }
+
+        [Fact]
         public void ZipFiles_WithContentFile_BesideTheResolvedZip_ListsEachFileWithItsLastWriteTime()
         {
             var written = new DateTime(2020, 5, 17, 10, 30, 0);
@@ -74,14 +90,17 @@ namespace Releaser.Tests
             }
             var outDir = Path.Combine(_root, "out");
             _settings.PathVariables = new List<PathVariable> { new PathVariable { Name = "OUT", Value = _root } };
-            var operation = new ZipOperation { Name = "Zip", SourceFolder = _source, DestinationFile = Path.Combine("$OUT$", "out", "rel.zip"), CreateZipContentFile = true };
+            File.WriteAllText(Path.Combine(_root, "extra.txt"), "extra");
+            File.SetLastWriteTime(Path.Combine(_root, "extra.txt"), written);
+            var operation = new ZipOperation { Name = "Zip", SourceFolder = _source, DestinationFile = Path.Combine("$OUT$", "out", "rel.zip"), CreateZipContentFile = true,
+                SourceFiles = new List<string> { Path.Combine("$OUT$", "extra.txt") } };
 
             CopyZipOperationHelper.ZipFiles(operation, new LogHelper(), _settings);
 
             Assert.True(File.Exists(Path.Combine(outDir, "rel.zip")));
             var content = new Deserializer().OpenFromXml<ZipFileContent>(outDir, "rel.content.xml", out var read);
             Assert.True(read.Successful, read.Error);
-            Assert.Equal(new[] { "app.config", "lib.txt" }, content.SingleFileInfos.Select(x => x.Filename).OrderBy(x => x).ToArray());
+            Assert.Equal(new[] { "app.config", "extra.txt", "lib.txt" }, content.SingleFileInfos.Select(x => x.Filename).OrderBy(x => x).ToArray());
             Assert.All(content.SingleFileInfos, x => Assert.Equal(written, x.ModifyDate));
         }
     }

@@ -371,8 +371,8 @@ namespace Releaser.Helper
             logHelper.AddLog($"Starting zip operation {zipOperation.Name}");
 
             string destinationFile = ReplacementHelper.ReplaceWildcards(zipOperation.DestinationFile, settings);
-            // Existence is captured before any delete below. The append decision uses this value,
-            // not the file's state after an overwrite delete.
+            // Existence is captured before any delete below. An append keeps the file even when
+            // overwrite is set, so the archive is then read from it and extended.
             var destinationFileExists = File.Exists(destinationFile);
 
             logHelper.AddLog($"Destintion: {destinationFile}", LogType.Detail);
@@ -392,7 +392,7 @@ namespace Releaser.Helper
                 return;
             }
 
-            if (zipOperation.Overwrite && File.Exists(destinationFile)) File.Delete(destinationFile);
+            if (zipOperation.Overwrite && !zipOperation.AppendToExistingZipfile && File.Exists(destinationFile)) File.Delete(destinationFile);
             // The content list is built from the source files on disk, before and independently of
             // the zip. It is written even if saving the zip later fails.
             if (zipOperation.CreateZipContentFile)
@@ -514,10 +514,9 @@ namespace Releaser.Helper
                 });
             }
 
-            zipOperation.SourceFiles?.ForEach(x =>
+            zipOperation.SourceFiles?.Select(x => ReplacementHelper.ReplaceWildcards(x, settings)).ToList().ForEach(x =>
             {
-                // Source files are checked as stored, without wildcard replacement, so entries
-                // that still contain wildcards are skipped here.
+                // Source files are checked with their wildcards replaced, as the zip adds them.
                 if (!File.Exists(x)) return;
                 fileList.Add(new SingleFileInfo
                 {
