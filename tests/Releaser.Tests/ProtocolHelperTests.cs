@@ -80,6 +80,18 @@ namespace Releaser.Tests
                 buildInfo.NugetPackageVersions.Select(x => (x.PackageID, x.Version, x.TargetFramework, x.Source)).ToArray());
         }
 
+        [Fact]
+        public void GenerateProtocol_WithoutFileInfosOrCompareDestination_ReadsTheBuildPath()
+        {
+            _settings.BinariesPath = Directory.CreateDirectory(Path.Combine(_root, "bin")).FullName;
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "xunit.core.dll"), Path.Combine(_settings.BinariesPath, "xunit.core.dll"));
+
+            Assert.True(ProtocolHelper.GenerateProtocol(_settings, new LogHelper(), null, "builder", out _));
+
+            var buildInfo = new Deserializer().OpenFromJson<BuildInfo>(_outDir, "BuildInfo.json", out _);
+            Assert.Equal("xunit.core.dll", Assert.Single(buildInfo.Files).Filename);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]

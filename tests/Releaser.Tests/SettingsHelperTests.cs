@@ -104,6 +104,22 @@ namespace Releaser.Tests
             Assert.InRange(reloaded.LastSaved.Value, before, DateTime.Now);
         }
 
+        // A profile other than the selected one (as LoadSettings with a file name sets it) is saved
+        // into its own file, migrations included.
+        [Fact]
+        public void SaveSettings_WithoutFileName_WritesTheFileOfTheSettingsOwnProfile()
+        {
+            var selected = NewName();
+            var own = NewName();
+            SettingsHelper.SelectedProfile = new Profile(selected);
+
+            new Settings(true) { Projectname = "Own", Profile = new Profile(own) }.SaveSettings();
+
+            var deserializer = new SerializeHelper.Deserializer();
+            Assert.Equal("Own", deserializer.OpenFromXml<Settings>(SettingsHelper.ProfilesPath, own + ".xml", out var result)?.Projectname);
+            Assert.Null(deserializer.OpenFromXml<Settings>(SettingsHelper.ProfilesPath, selected + ".xml", out result));
+        }
+
         [Fact]
         public void SystemSettings_FirstLoadMigratesDefaults_SaveStoresEachValueOnceAndReloads()
         {

@@ -647,7 +647,7 @@ namespace Releaser.Helper
                     var angespastesAutoMerge = string.IsNullOrEmpty(solution.TfExcecuteParemeters)
                         ? SettingsHelper.SystemSettings.TfExcecuteParemeters
                         : solution.TfExcecuteParemeters;
-                    var process = new Process
+                    using var process = new Process
                     {
                         StartInfo = new ProcessStartInfo
                         {
@@ -679,7 +679,7 @@ namespace Releaser.Helper
                     logHelper.AddLog(
                         $"Exit code from TF.exe was not 0 for Solution {solution.Name}. ({process.ExitCode}) starting retry {i + 1}", LogType.Warning);
                     // Close is called only on failed attempts. The successful attempt breaks out
-                    // before reaching it.
+                    // before reaching it and is released when the loop body ends.
                     process.Close();
                 }
 
@@ -740,7 +740,7 @@ namespace Releaser.Helper
                 var nugetArgument = string.IsNullOrEmpty(solution.NugetCliArguments)
                     ? SettingsHelper.SystemSettings.NugetCliArguments
                     : solution.NugetCliArguments;
-                var process = new Process
+                using var process = new Process
                 {
                     StartInfo = new ProcessStartInfo
                     {
@@ -907,7 +907,7 @@ namespace Releaser.Helper
                         return false;
                     }
 
-                    if (!Directory.Exists(destinationDirectory)) Directory.CreateDirectory(destinationDirectory);
+                    if (!string.IsNullOrEmpty(destinationDirectory) && !Directory.Exists(destinationDirectory)) Directory.CreateDirectory(destinationDirectory);
 
                     zipSoures.CompressionLevel = CompressionLevel.BestCompression;
                     // A password is set only when one is configured. An empty or blank password
@@ -1108,7 +1108,7 @@ namespace Releaser.Helper
         /// </summary>
         private static bool CanRunProgram(string program)
         {
-            var p = new Process
+            using var p = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -1123,6 +1123,9 @@ namespace Releaser.Helper
             try
             {
                 p.Start();
+                // The output is read to its end, so a long help text cannot fill the pipe and
+                // block the program before it exits.
+                p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
                 return p.ExitCode == 0;
             }

@@ -38,7 +38,8 @@ namespace Releaser.Helper
 
             if (nugetSetting.VersionIncrementType == Model.Settings.NugetVersionIncrementType.UseDllVersion)
             {
-                version = AssemblyName.GetAssemblyName(ReplacementHelper.ReplaceWildcards(nugetSetting.PathToDllForVersioning, settings)).Version;
+                // Only three parts are published, so only three are compared with the feed.
+                version = new Version(AssemblyName.GetAssemblyName(ReplacementHelper.ReplaceWildcards(nugetSetting.PathToDllForVersioning, settings)).Version.ToString(3));
 
                 if (!nugetSetting.DisableVersionIncrementCheck && version <= lastNugetVersion)
                 {
@@ -81,6 +82,9 @@ namespace Releaser.Helper
                 return new OperationResult(false, result);
             }
 
+            // A version of two parts gets build 0, as ToString(3) below needs three.
+            version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
+
             string nugetTempDirectory = Path.Combine(ReplacementHelper.ReplaceWildcards(SettingsHelper.NugetTempPath, settings), nugetSetting.Name);
 
             // The file name must match what nuget pack writes for -Version with the same three
@@ -104,7 +108,7 @@ namespace Releaser.Helper
 
             foreach (var kv in startupUrls)
             {
-                var process = new Process
+                using var process = new Process
                 {
                     StartInfo = new ProcessStartInfo
                     {
@@ -165,7 +169,7 @@ namespace Releaser.Helper
             ILogger        log  = NullLogger.Instance;
             CancellationToken cts  = CancellationToken.None;
 
-            var cache = new SourceCacheContext();
+            using var cache = new SourceCacheContext();
             var repository = GetRepository(nugetFeedAdress);
             var resource = repository.GetResourceAsync<FindPackageByIdResource>(cts).Result;
 

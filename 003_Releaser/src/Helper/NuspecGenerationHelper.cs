@@ -182,7 +182,7 @@ namespace Releaser.Helper
                     // include path C:\out\ and file C:\out\sub\a.dll with the default prefix give
                     // lib\net452\sub\a.dll. Replace removes every occurrence of the include path,
                     // not just the leading one.
-                    var formattedDestination = defaultDestination + x.Replace(nuSettingsAutoIncludePath, "");
+                    var formattedDestination = defaultDestination.AddTrailingSlashes() + x.Replace(nuSettingsAutoIncludePath, "");
 
                     fileNode.SetAttributeValue("src", x);
                     fileNode.SetAttributeValue("target", formattedDestination);

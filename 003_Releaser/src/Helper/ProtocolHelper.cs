@@ -49,21 +49,20 @@ namespace Releaser.Helper
                     {
                         logHelper.AddLog("No Fileinfo was previously build, building it now..", LogType.Warning);
                         var destination = settings.VersionCompareSettings.AllFileVersionCompareDestinationPath.ReplaceWildcards(settings);
-                        // Gathering only runs when the compare destination exists, even though the
-                        // files are read from buildPath; otherwise sourceFileInfos stays null and
-                        // the file sections come out empty.
-                        if (Directory.Exists(destination))
+                        // Gathering runs when buildPath, where the files are read, exists; a missing
+                        // compare destination only leaves the total at 0. Otherwise sourceFileInfos
+                        // stays null and the file sections come out empty.
+                        if (Directory.Exists(buildPath))
                         {
-                            var destinationDllsFiles = string.IsNullOrWhiteSpace(destination) ? new List<string>() : Directory.GetFiles(destination, "*.dll", SearchOption.AllDirectories).ToList();
+                            var destinationDllsFiles = !Directory.Exists(destination) ? new List<string>() : Directory.GetFiles(destination, "*.dll", SearchOption.AllDirectories).ToList();
                             var currentfile = 1;
-                            // Only .exe and .dll are kept, and the extension check is
-                            // case-sensitive, so "A.DLL" is skipped. The count of destination DLLs
-                            // is passed as the total, and null results from VersionHelper are
-                            // dropped.
-                            sourceFileInfos = Directory.Exists(buildPath) ? Directory.GetFiles(buildPath, "*.*", SearchOption.AllDirectories).Where(x => new[] {".exe", ".dll"}.Contains(Path.GetExtension(x))).Select(x => VersionHelper.GetModuleVersion(x, ref currentfile, destinationDllsFiles.Count, SingleFileType.Source)).Where(x => x != null).ToList() : null;
+                            // Only .exe and .dll are kept, whatever the case of the extension. The
+                            // count of destination DLLs is passed as the total, and null results
+                            // from VersionHelper are dropped.
+                            sourceFileInfos = Directory.Exists(buildPath) ? Directory.GetFiles(buildPath, "*.*", SearchOption.AllDirectories).Where(x => new[] {".exe", ".dll"}.Contains(Path.GetExtension(x).ToLowerInvariant())).Select(x => VersionHelper.GetModuleVersion(x, ref currentfile, destinationDllsFiles.Count, SingleFileType.Source)).Where(x => x != null).ToList() : null;
                         }
                         else    
-                            logHelper.AddLog("Compare destination not found for gathering data for SerializedBuildInfo", LogType.Critical);
+                            logHelper.AddLog("Build path not found for gathering data for SerializedBuildInfo", LogType.Critical);
                     }
 
                 // Built before the text so the text sections and the JSON share one timestamp,

@@ -213,8 +213,9 @@ namespace Releaser.Helper
                 return null;
             }
 
-            // Must be set before MigrateSettings, because version 9 reads Profile.Modified.
-            settings.Profile = SelectedProfile;
+            // Must be set before MigrateSettings, because version 9 reads Profile.Modified and the
+            // migration saves go to this profile's file.
+            settings.Profile = filename == null ? SelectedProfile : new Profile(new FileInfo(fullPath));
 
             MigrateSettings(settings);
 
@@ -410,7 +411,7 @@ namespace Releaser.Helper
         {
             new Serializer().SaveObjectToXml(settings,
                                              ProfilesPath,
-                                             filename ?? SelectedProfile.Name + ".xml");
+                                             filename ?? (settings.Profile ?? SelectedProfile).Name + ".xml");
         }
 
         /// <summary>
@@ -425,7 +426,7 @@ namespace Releaser.Helper
 
             new Serializer().SaveObjectToXml(settings,
                                              ProfilesPath,
-                                             filename ?? SelectedProfile.Name + ".xml");
+                                             filename ?? (settings.Profile ?? SelectedProfile).Name + ".xml");
 
         }
 

@@ -114,7 +114,7 @@ namespace Releaser.Helper
         /// </summary>
         private static void ExecuteOperation(ShellExecution operation, LogHelper logHelper, Settings settings)
         {
-            var process = new Process()
+            using var process = new Process()
             {
                 StartInfo = new ProcessStartInfo()
                 {

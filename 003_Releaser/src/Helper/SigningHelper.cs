@@ -25,9 +25,8 @@ namespace Releaser.Helper
         public static bool Sign(Settings settings, SigningTime signingTime, LogHelper logHelper,
             out OperationResult result)
         {
-            // This runs before the null check on settings below, so a null SigningSettings would
-            // already have thrown here.
-            if(settings.SigningSettings.StaticSignFiles?.Any(x=> x.Active&& x.SigningTime==signingTime)!=true && settings.SigningSettings.FoldesToSign?.Any(x=>x.Active&& x.SigningTime==signingTime)!=true)
+            // Missing SigningSettings pass on to the null check below.
+            if(settings?.SigningSettings != null && settings.SigningSettings.StaticSignFiles?.Any(x=> x.Active&& x.SigningTime==signingTime)!=true && settings.SigningSettings.FoldesToSign?.Any(x=>x.Active&& x.SigningTime==signingTime)!=true)
             {
                 result = new OperationResult();
                 return true;
@@ -106,7 +105,7 @@ namespace Releaser.Helper
                         ? settings.SigningSettings.SignToolPath
                         : SettingsHelper.SystemSettings.SignToolPath).ReplaceWildcards(settings);
 
-                var process = new Process()
+                using var process = new Process()
                 {
                     StartInfo = new ProcessStartInfo()
                     {
@@ -115,6 +114,7 @@ namespace Releaser.Helper
                         WorkingDirectory = Path.GetDirectoryName(file),
                         UseShellExecute = false,
                         RedirectStandardOutput = true,
+                        RedirectStandardError = true,
                         CreateNoWindow = true,
                         LoadUserProfile = true,
                     }
@@ -130,6 +130,7 @@ namespace Releaser.Helper
                 };
                 process.Start();
                 process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
                 // Only the first file polls every 200 ms and calls SendPassword until it reports
                 // success. Later files just wait, so any prompt is expected only once per run.
                 if (i == 1)
@@ -158,10 +159,13 @@ namespace Releaser.Helper
                     {
                         ThreadingHelper.AppendLoadingbar(s=> $"({s} {j+1}. Retry)");
                         Thread.Sleep(1000);
-                        // A retry restarts the process without calling BeginOutputReadLine again,
-                        // and no password is sent, so retried runs are neither logged nor
-                        // answered.
+                        // A retry restarts the process and reads its output again, but no
+                        // password is sent, so a retried run's prompt is not answered.
+                        process.CancelOutputRead();
+                        process.CancelErrorRead();
                         process.Start();
+                        process.BeginOutputReadLine();
+                        process.BeginErrorReadLine();
                         process.WaitForExit();
                         if (process.ExitCode == 0)
                         {
@@ -179,7 +183,7 @@ namespace Releaser.Helper
                         return false;
                     }
                 }
-                // Close is skipped on the failure return above.
+                // On the failure return above the process is released when the loop body ends.
                 process.Close();
                 i++;
             }

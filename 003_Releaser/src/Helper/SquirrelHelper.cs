@@ -27,9 +27,9 @@ namespace Releaser.Helper
             if (settingsSquirrel.IncrementType == SqirrelVersionIncrementType.UseAssemblyVersion)
             {
                 FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(ReplacementHelper.ReplaceWildcards(settingsSquirrel.FileForVersionManagement, settings));
-                // new Version throws if ProductVersion is null or not a plain dotted number, for
-                // example when it carries a text suffix.
-                version = new Version(fileVersionInfo.ProductVersion);
+                // new Version throws if ProductVersion is null or not a plain dotted number; a
+                // suffix such as "-beta" or "+sha" is cut off first.
+                version = new Version(fileVersionInfo.ProductVersion.Split('-', '+')[0]);
             }
 
             string packagesPath = ReplacementHelper.ReplaceWildcards(settingsSquirrel.PathToNugetFiles, settings);
@@ -68,9 +68,8 @@ namespace Releaser.Helper
                     TextBoxFormElement textBox = dialog.AddTextbox("Version String", null, "eg. 1.0.0");
                     if (dialog.ShowDialog(MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     {
-                        // Cancel leaves version null, and new Version throws on text it cannot
-                        // parse.
-                        version = new Version(textBox.Text);
+                        // Cancel leaves version null, and so does text that is no version.
+                        Version.TryParse(textBox.Text, out version);
                     }
                 });
                 ThreadingHelper.ShowLoadingbar(operation);
@@ -84,7 +83,10 @@ namespace Releaser.Helper
                 logHelper.AddLog(operation, LogType.Error);
                 return new OperationResult(false, operation, null, null);
             }
-            
+
+            // A version of two parts gets build 0, as ToString(3) below needs three.
+            version = new Version(version.Major, version.Minor, Math.Max(version.Build, 0));
+
             // ToString(3) keeps only major.minor.build, so this name matches the -Version passed
             // to nuget.exe and the path later handed to Squirrel as --releasify.
             string nugetFileName = $"{settingsSquirrel.Name}.{version.ToString(3)}.nupkg";

@@ -33,9 +33,8 @@ namespace Releaser.Helper
 
         public static void ShowLoadingbar(string text, double current, double all, LogHelper logHelper = null)
         {
-            // current 3 of all 8 gives 37, truncated by the cast. all of 0 yields infinity or NaN,
-            // whose cast to int is undefined.
-            int percentage = (int)(current / all * 100);
+            // current 3 of all 8 gives 37, truncated by the cast. all of 0 gives 0.
+            int percentage = all > 0 ? (int)(current / all * 100) : 0;
             logHelper?.AddLog(text, LogType.Information);
             Application.Current.Dispatcher.BeginInvokeIfRequired(() =>
             {

@@ -483,12 +483,13 @@ namespace Releaser.ViewModel
                         {
                             ThreadingHelper.ShowLoadingbar("Cleaning up solution " + solution.Name, logHelper: loghelper);
 
-                            // The match is checked on the path with the solution path removed.
-                            // Example: with solution path C:\src and pattern "bin", the folder
-                            // C:\src\App\bin becomes "\App\bin", which contains "bin", so it is
-                            // deleted.
-                            Directory.GetDirectories(solution.SolutionPath.ReplaceWildcards(MainSettings), "*.*", SearchOption.AllDirectories)
-                                    .Where(x => solution.CleanupPatternList.Any(x.Replace(solution.SolutionPath, "").Contains))
+                            // The match is checked on the path with the expanded solution path
+                            // cut off the front. Example: with solution path C:\src and pattern
+                            // "bin", the folder C:\src\App\bin becomes "\App\bin", which contains
+                            // "bin", so it is deleted.
+                            var solutionPath = solution.SolutionPath.ReplaceWildcards(MainSettings);
+                            Directory.GetDirectories(solutionPath, "*.*", SearchOption.AllDirectories)
+                                    .Where(x => solution.CleanupPatternList.Any(x.Substring(solutionPath.Length).Contains))
                                     .ForEach(x =>
                                     {
                                         // The folder list is taken once before any deletion. A

@@ -426,39 +426,48 @@ namespace Releaser.ViewModel
 
         private void CopyRemoteProfileToLocal_Execute()
         {
-            // A profile that exists only in the shared folder has no local file yet, so it is
-            // copied in under its name and nothing is archived. Every other status overwrites an
-            // existing local file and archives it first.
-            if (SelectedProfile.Status == ProfileStatus.RemoteProfile)
+            try
             {
-                if (DXMessageBox.Show("Do you want to copy the remote profile to your local profiles?", "Copy Profile",
-                        MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                // A profile that exists only in the shared folder has no local file yet, so it is
+                // copied in under its name and nothing is archived. Every other status overwrites an
+                // existing local file and archives it first.
+                if (SelectedProfile.Status == ProfileStatus.RemoteProfile)
                 {
-                    var localPath = Path.Combine(SettingsHelper.ProfilesPath, SelectedProfile.Name + ".xml");
+                    if (DXMessageBox.Show("Do you want to copy the remote profile to your local profiles?", "Copy Profile",
+                            MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                    {
+                        var localPath = Path.Combine(SettingsHelper.ProfilesPath, SelectedProfile.Name + ".xml");
 
-                    File.Copy(SelectedProfile.RemoteFullPath , localPath, true);
-                    Profiles = SettingsHelper.LoadProfiles();
+                        File.Copy(SelectedProfile.RemoteFullPath , localPath, true);
+                        Profiles = SettingsHelper.LoadProfiles();
 
-                    DXMessageBox.Show("Profile copied to " + localPath);
+                        DXMessageBox.Show("Profile copied to " + localPath);
+                    }
+
+                    return;
                 }
 
-                return;
+                if (DXMessageBox.Show($"Do you want to copy the remote profile to your local profiles and overwrite your existing profile {SelectedProfile.Name}?", "Copy Profile",
+                        MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                {
+                    // Before the shared copy overwrites the local file, the old local file is archived
+                    // under a timestamped name. This copy has no overwrite flag, so if the archive
+                    // name already exists (the same profile archived twice within one second), it
+                    // throws and the local file is left untouched.
+                    Directory.CreateDirectory(SettingsHelper.ProfilesArchivePath);
+                    File.Copy(SelectedProfile.FullPath, Path.Combine(SettingsHelper.ProfilesArchivePath, $"{DateTime.Now:yyyyMMdd_HHmmss}-{SelectedProfile.Name}-ReplacedWithNewerShared.xml"));
+                    File.Copy(SelectedProfile.RemoteFullPath, SelectedProfile.FullPath, true);
+
+                    DXMessageBox.Show("Profile copied to " + SelectedProfile.FullPath);
+
+                    Profiles = SettingsHelper.LoadProfiles();
+                }
             }
-
-            if (DXMessageBox.Show($"Do you want to copy the remote profile to your local profiles and overwrite your existing profile {SelectedProfile.Name}?", "Copy Profile",
-                    MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+            catch (Exception e)
             {
-                // Before the shared copy overwrites the local file, the old local file is archived
-                // under a timestamped name. This copy has no overwrite flag, so if the archive
-                // name already exists (the same profile archived twice within one second), it
-                // throws and the local file is left untouched.
-                Directory.CreateDirectory(SettingsHelper.ProfilesArchivePath);
-                File.Copy(SelectedProfile.FullPath, Path.Combine(SettingsHelper.ProfilesArchivePath, $"{DateTime.Now:yyyyMMdd_HHmmss}-{SelectedProfile.Name}-ReplacedWithNewerShared.xml"));
-                File.Copy(SelectedProfile.RemoteFullPath, SelectedProfile.FullPath, true);
-
-                DXMessageBox.Show("Profile copied to " + SelectedProfile.FullPath);
-
-                Profiles = SettingsHelper.LoadProfiles();
+                var exceptionDialog = new ExceptionDialog(e);
+                exceptionDialog.QuitEvent += dialog => dialog.Close();
+                exceptionDialog.ShowDialog();
             }
         }
 
@@ -477,29 +486,38 @@ namespace Releaser.ViewModel
 
         private void CopyLocalProfileToRemote_Execute()
         {
-            // A profile with no shared copy gets a path built from the shared folder and its name.
-            // If PathToSharedProfiles is empty, this yields just "Name.xml", a path relative to
-            // the working directory.
-            var remotePath = SelectedProfile.RemoteFullPath ?? Path.Combine(SettingsHelper.SystemSettings.PathToSharedProfiles, SelectedProfile.Name + ".xml");
-
-            if (File.Exists(remotePath))
+            try
             {
-                // The prompt reads RemoteProfile.LastSaved. It is only shown when a file exists at
-                // the remote path, which is expected to mean the profile has a remote part.
-                if (DXMessageBox.Show($"Remote profile {SelectedProfile.Name} already exist with last changed on {SelectedProfile.RemoteProfile.LastSaved}, do you want to update it?", "Update?",
-                        MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                // A profile with no shared copy gets a path built from the shared folder and its name.
+                // If PathToSharedProfiles is empty, this yields just "Name.xml", a path relative to
+                // the working directory.
+                var remotePath = SelectedProfile.RemoteFullPath ?? Path.Combine(SettingsHelper.SystemSettings.PathToSharedProfiles, SelectedProfile.Name + ".xml");
+
+                if (File.Exists(remotePath))
                 {
-                    return;
+                    // The prompt reads RemoteProfile.LastSaved. It is only shown when a file exists at
+                    // the remote path; a file that could not be read as a profile shows no date.
+                    if (DXMessageBox.Show($"Remote profile {SelectedProfile.Name} already exist with last changed on {SelectedProfile.RemoteProfile?.LastSaved}, do you want to update it?", "Update?",
+                            MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
+                    {
+                        return;
+                    }
                 }
+
+
+                // The shared file is overwritten without being archived. The only safeguard is the
+                // confirmation above, which appears when the file already exists.
+                File.Copy(SelectedProfile.FullPath, remotePath, true);
+
+                Profiles = SettingsHelper.LoadProfiles();
+                DXMessageBox.Show("Profile copied to " + remotePath);
             }
-
-
-            // The shared file is overwritten without being archived. The only safeguard is the
-            // confirmation above, which appears when the file already exists.
-            File.Copy(SelectedProfile.FullPath, remotePath, true);
-
-            Profiles = SettingsHelper.LoadProfiles();
-            DXMessageBox.Show("Profile copied to " + remotePath);
+            catch (Exception e)
+            {
+                var exceptionDialog = new ExceptionDialog(e);
+                exceptionDialog.QuitEvent += dialog => dialog.Close();
+                exceptionDialog.ShowDialog();
+            }
         }
 
         private RelayCommand _openProfilesFolder;

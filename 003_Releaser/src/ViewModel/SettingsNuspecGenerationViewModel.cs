@@ -312,10 +312,10 @@ namespace Releaser.ViewModel
                         Settings.ExcludesFromAutoInclue.Add(excludeString.Text);
                         }
                     }
+                // Selects the entered text so the list shows the edited or added entry. Setting
+                // this also refreshes the enabled state of Modify and Remove.
+                SelectedExclude = excludeString.Text;
                 }
-            // Selects the entered text so the list shows the edited or added entry. Setting this
-            // also refreshes the enabled state of Modify and Remove.
-            SelectedExclude = excludeString.Text;
             }
 
         /// <summary>

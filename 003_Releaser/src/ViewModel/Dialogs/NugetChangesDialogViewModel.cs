@@ -136,7 +136,9 @@ namespace Releaser.ViewModel.Dialogs
 
         private void IgnoreNuget_Execute()
         {
-            // The list is reloaded so it reflects the changed ignore settings.
+            // Without a selected change there is nothing to ignore. The list is reloaded so it
+            // reflects the changed ignore settings.
+            if (SelectedChange == null) return;
             Settings.VersionCompareSettings.AddNugetToIgnore(SelectedChange.PackageName);
             ReloadChanges.Execute(null);
         }
@@ -149,6 +151,7 @@ namespace Releaser.ViewModel.Dialogs
         private void AddIgnoreProject_Execute()
         {
             // Only the file name is stored. For example, C:\src\App\App.csproj becomes App.csproj.
+            if (SelectedChange == null) return;
             Settings.VersionCompareSettings.AddProjectToIgnore(System.IO.Path.GetFileName(SelectedChange.Filename));
             ReloadChanges.Execute(null);
         }
@@ -160,6 +163,7 @@ namespace Releaser.ViewModel.Dialogs
 
         private void AddFiexedProject_Execute()
         {
+            if (SelectedChange == null) return;
             Settings.VersionCompareSettings.AddProjectToFix(System.IO.Path.GetFileName(SelectedChange.Filename));
             ReloadChanges.Execute(null);
         }
