@@ -842,11 +842,11 @@ namespace SerializeHelper
         #region StringHelper
 
         // XmlSerializer builds a new assembly for each instance made with an XmlRootAttribute: one per type and root is kept.
-        private static readonly ConcurrentDictionary<(Type, string), XmlSerializer> RootSerializers = new ConcurrentDictionary<(Type, string), XmlSerializer>();
+        private static readonly ConcurrentDictionary<(Type, string), XmlSerializer> _rootSerializers = new ConcurrentDictionary<(Type, string), XmlSerializer>();
 
         private static XmlSerializer RootSerializer(Type type, string root)
         {
-            return RootSerializers.GetOrAdd((type, root), key => new XmlSerializer(key.Item1, new XmlRootAttribute(key.Item2)));
+            return _rootSerializers.GetOrAdd((type, root), key => new XmlSerializer(key.Item1, new XmlRootAttribute(key.Item2)));
         }
 
         private static Stream GenerateStreamFromString(string s)
