@@ -59,7 +59,7 @@ namespace Releaser.Helper
                             // Only .exe and .dll are kept, whatever the case of the extension. The
                             // count of destination DLLs is passed as the total, and null results
                             // from VersionHelper are dropped.
-                            sourceFileInfos = Directory.Exists(buildPath) ? Directory.GetFiles(buildPath, "*.*", SearchOption.AllDirectories).Where(x => new[] {".exe", ".dll"}.Contains(Path.GetExtension(x).ToLowerInvariant())).Select(x => VersionHelper.GetModuleVersion(x, ref currentfile, destinationDllsFiles.Count, SingleFileType.Source)).Where(x => x != null).ToList() : null;
+                            sourceFileInfos = Directory.GetFiles(buildPath, "*.*", SearchOption.AllDirectories).Where(x => new[] {".exe", ".dll"}.Contains(Path.GetExtension(x).ToLowerInvariant())).Select(x => VersionHelper.GetModuleVersion(x, ref currentfile, destinationDllsFiles.Count, SingleFileType.Source)).Where(x => x != null).ToList();
                         }
                         else    
                             logHelper.AddLog("Build path not found for gathering data for SerializedBuildInfo", LogType.Critical);

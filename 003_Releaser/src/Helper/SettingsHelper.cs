@@ -215,7 +215,7 @@ namespace Releaser.Helper
 
             // Must be set before MigrateSettings, because version 9 reads Profile.Modified and the
             // migration saves go to this profile's file.
-            settings.Profile = filename == null ? SelectedProfile : new Profile(new FileInfo(fullPath));
+            settings.Profile = filename == null ? SelectedProfile : new Profile(Path.GetFileNameWithoutExtension(fullPath)) { Modified = File.GetLastWriteTime(fullPath) };
 
             MigrateSettings(settings);
 
