@@ -78,7 +78,7 @@ namespace SerializeHelper
                                 }
 
                                 memoryStream.Position = 0;
-                                BinaryFormatter binFormatter = new BinaryFormatter();
+                                BinaryFormatter binFormatter = new BinaryFormatter { Binder = new ExpectedTypesBinder(typeof(T)) };
                                 deserialized = binFormatter.Deserialize(memoryStream) as T;
 
                                 return new OperationResult();
@@ -86,7 +86,7 @@ namespace SerializeHelper
                         }
                         else
                         {
-                            BinaryFormatter bin = new BinaryFormatter();
+                            BinaryFormatter bin = new BinaryFormatter { Binder = new ExpectedTypesBinder(typeof(T)) };
                             deserialized = bin.Deserialize(cryptoStream) as T;
 
                             return new OperationResult();

@@ -460,7 +460,7 @@ namespace SerializeHelper
                         {
                             case BinarySerializationMethod.BianryFormatter:
                                 {
-                                    BinaryFormatter deserializator = new BinaryFormatter();
+                                    BinaryFormatter deserializator = new BinaryFormatter { Binder = new ExpectedTypesBinder(typeof(T)) };
                                     return (T)deserializator.Deserialize(fileStream);
                                 }
                             case BinarySerializationMethod.Salar:
@@ -523,7 +523,7 @@ namespace SerializeHelper
                     {
                         case BinarySerializationMethod.BianryFormatter:
                             {
-                                BinaryFormatter deserializator = new BinaryFormatter();
+                                BinaryFormatter deserializator = new BinaryFormatter { Binder = new ExpectedTypesBinder(typeof(T)) };
                                 return (T)deserializator.Deserialize(objectStream);
                             }
                         case BinarySerializationMethod.Salar:

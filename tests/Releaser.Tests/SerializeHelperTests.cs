@@ -83,6 +83,31 @@ namespace Releaser.Tests
             Assert.True(result.Successful);
         }
 
+        [Serializable]
+        public class Other
+        {
+            public static int Created;
+
+            [System.Runtime.Serialization.OnDeserialized]
+            private void Deserialized(System.Runtime.Serialization.StreamingContext context) => Created++;
+        }
+
+        [Fact]
+        public void BinaryFormatter_DataOfAnotherType_IsNotCreated()
+        {
+            Assert.True(new Serializer().SaveObjectToBinary(new Other(), _dir, "Sample.bin").Successful);
+            Assert.True(CryptoHelper.SerializeToCryptedBytes(new Other(), out var compressed).Successful);
+            Assert.True(CryptoHelper.SerializeToCryptedBytes(new Other(), out var plain, false).Successful);
+
+            Assert.Null(_deserializer.OpenFromBinary<Sample>(_dir, out var result));
+            Assert.False(result.Successful);
+            Assert.Null(_deserializer.OpenFromByteArray<Sample>(File.ReadAllBytes(InDir("Sample.bin")), out result));
+            Assert.False(result.Successful);
+            Assert.False(CryptoHelper.DeSerializeCryptedBytes<Sample>(compressed, out _).Successful);
+            Assert.False(CryptoHelper.DeSerializeCryptedBytes<Sample>(plain, out _, false).Successful);
+            Assert.Equal(0, Other.Created);
+        }
+
         [Fact]
         public void OpenFromXml_FallsBackToTheEncodingThatReads()
         {
