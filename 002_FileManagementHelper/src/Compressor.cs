@@ -187,7 +187,7 @@ namespace FileManagementHelper
 
                         // When the interval is not set it defaults to 1 MiB. A callback fires each
                         // time more than that many bytes have passed since the last one.
-                        var onByteWrittenExecutionBytes = (long)(compressorSettings.OnByteWrittenExecutionBytes ?? 1024 * 1024);
+                        var onByteWrittenExecutionBytes = compressorSettings.OnByteWrittenExecutionBytes ?? 1024 * 1024;
                         if (totalBytesWritten > (curentByte + onByteWrittenExecutionBytes))
                         {
                             compressorSettings.OnByteWritten.Invoke(

@@ -94,10 +94,9 @@ namespace FileManagementHelper
                             progress =>
                             {
                                 double currentCopyedByte = currentByte + progress.CurrentByte;
-                                double totalPercent = currentByte + progress.CurrentByte;
                                 // The overall percent is rounded to the nearest whole number. For
                                 // example, 35 MB out of 200 MB gives 18.
-                                var proz = Convert.ToInt32(Math.Round((totalPercent * 100) / overallTotaBytes, 0));
+                                var proz = Convert.ToInt32(Math.Round((currentCopyedByte * 100) / overallTotaBytes, 0));
                                 if (proz > currentPercent)
                                 {
                                     compressorSettings?.OnPercentCompleted?.Invoke(new Progress()
@@ -105,7 +104,7 @@ namespace FileManagementHelper
                                         ByteTotal = overallTotaBytes,
                                         CurrentByte = currentCopyedByte,
                                         CurrentEntry = currentElement,
-                                        Percent = Convert.ToInt32(proz),
+                                        Percent = proz,
                                         TotalEntries = overallElements,
                                         SingleElementProgress = progress,
                                         Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(currentFileToCopy.SourcePath)} overall " +
@@ -151,8 +150,7 @@ namespace FileManagementHelper
                                 progress =>
                                 {
                                     double currentCopyedByte = currentByte + progress.CurrentByte;
-                                    double totalPercent = currentByte + progress.CurrentByte;
-                                    var proz = Convert.ToInt32(Math.Round((totalPercent * 100) / overallTotaBytes, 0));
+                                    var proz = Convert.ToInt32(Math.Round((currentCopyedByte * 100) / overallTotaBytes, 0));
                                     if (proz > currentPercent)
                                     {
                                         compressorSettings?.OnPercentCompleted?.Invoke(new Progress()
@@ -160,7 +158,7 @@ namespace FileManagementHelper
                                             ByteTotal = overallTotaBytes,
                                             CurrentByte = currentCopyedByte,
                                             CurrentEntry = currentElement,
-                                            Percent = Convert.ToInt32(proz),
+                                            Percent = proz,
                                             TotalEntries = overallElements,
                                             SingleElementProgress = progress,
                                             Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(sourceFile)} " +

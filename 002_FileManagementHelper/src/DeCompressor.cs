@@ -195,7 +195,7 @@ namespace FileManagementHelper
 
                         // When the interval is not set it defaults to 10 MiB here, while the
                         // compressor uses 1 MiB.
-                        var onByteWrittenExecutionBytes = (long)(compressorSettings.OnByteWrittenExecutionBytes ?? 1024 * 1024 * 10);
+                        var onByteWrittenExecutionBytes = compressorSettings.OnByteWrittenExecutionBytes ?? 1024 * 1024 * 10;
                         if (totalBytesWritten > (curentByte + onByteWrittenExecutionBytes))
                         {
                             compressorSettings.OnByteWritten.Invoke(
