@@ -20,7 +20,7 @@ namespace Releaser.Helper
         {
             if (e.Source is not ButtonEdit buttonEdit) return;
             var title = "";
-            var parent = (object)e.Source;
+            var parent = e.Source;
             while (true)
             {
                 // Parent is read by reflection so any element type exposing a Parent property can

@@ -23,13 +23,13 @@ namespace Releaser.Helper
         /// Shows an add or edit dialog. On OK the passed-in step is updated in place and returned,
         /// otherwise the out value is null and the result is false.
         /// </summary>
-        public static bool ManageCopyOperation(out ShellExecution finishedCopyOperation,ShellExecution copyOperation = null)
+        public static bool ManageShellExecution(out ShellExecution finishedShellExecution,ShellExecution shellExecution = null)
         {
             // Edits go straight onto the given instance, so fields of an existing step stay
             // changed only when OK is pressed, because nothing is assigned before that.
-            var model = copyOperation ?? new ShellExecution();
+            var model = shellExecution ?? new ShellExecution();
 
-            var dialog = new FormDialog((copyOperation == null ? "Add": "Modify")+" Shell Execution");
+            var dialog = new FormDialog((shellExecution == null ? "Add": "Modify")+" Shell Execution");
 
             var active = dialog.AddCheckbox("Active:", model.Active);
             var name = dialog.AddTextbox("Name:", model.Name,null,null,300);
@@ -65,12 +65,12 @@ namespace Releaser.Helper
                 // Text that does not parse, such as an empty field, is stored as an expected exit
                 // code of 0.
                 model.DefaultRetunValue = int.TryParse(returnVal.Text, out var returnValue)? returnValue:0;
-                finishedCopyOperation = model;
+                finishedShellExecution = model;
                 return true;
             }
 
 
-            finishedCopyOperation = null;
+            finishedShellExecution = null;
             return false;
         }
 
@@ -94,10 +94,10 @@ namespace Releaser.Helper
 
             // Group names must match exactly. A step with a group name that is not enabled never
             // runs, even when uncategorizedEnabled is true.
-            var groupedCopyOperations = shellExecutions?.Where(x => x.Active && !string.IsNullOrWhiteSpace(x.GroupName) && enabledGroups !=null &&enabledGroups.Contains(x.GroupName )).GroupBy(x =>x.GroupName).ToList();
-            if (groupedCopyOperations != null && groupedCopyOperations.Any())
+            var groupedShellExecutions = shellExecutions?.Where(x => x.Active && !string.IsNullOrWhiteSpace(x.GroupName) && enabledGroups !=null &&enabledGroups.Contains(x.GroupName )).GroupBy(x =>x.GroupName).ToList();
+            if (groupedShellExecutions != null && groupedShellExecutions.Any())
             {
-                groupedCopyOperations.ForEach(operation =>
+                groupedShellExecutions.ForEach(operation =>
                 {
                     ThreadingHelper.ShowLoadingbar($"Executing ShellExecution {operation.Key}");
                     operation.ForEach(x =>

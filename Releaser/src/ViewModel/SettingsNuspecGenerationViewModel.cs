@@ -150,10 +150,10 @@ namespace Releaser.ViewModel
                 }
             // GetDirectoryName returns null for a null or root path. The check below then leaves
             // AutoIncludePath as it was instead of setting it to null.
-            var var = Path.GetDirectoryName(settings.FilePathForVersioning);
-            if (!string.IsNullOrWhiteSpace(var))
+            var versioningFolder = Path.GetDirectoryName(settings.FilePathForVersioning);
+            if (!string.IsNullOrWhiteSpace(versioningFolder))
                 {
-                Settings.AutoIncludePath = !string.IsNullOrWhiteSpace(Settings.AutoIncludePath) ? Settings.AutoIncludePath : var;
+                Settings.AutoIncludePath = !string.IsNullOrWhiteSpace(Settings.AutoIncludePath) ? Settings.AutoIncludePath : versioningFolder;
                 }
             }
 

@@ -499,9 +499,7 @@ namespace Releaser.ViewModel
 
             // Common width for the wide text and path fields so the form lines up.
             const int fieldwidth = 400;
-            var modifyCreateInfo = "Modify a Solution";
-            var dlg = new FormDialog(modifyCreateInfo
-            );
+            var dlg = new FormDialog("Modify a Solution");
             var activeFormElement = dlg.AddCheckbox("Active:", solutionToWork.Active);
             var solutionNameFormElement = dlg.AddTextbox("Solution name:", solutionToWork.Name, null, null, fieldwidth);
             var solutionPathFormElement =
@@ -511,7 +509,7 @@ namespace Releaser.ViewModel
                 solutionToWork.SlnCompletePath, null, true, fieldwidth);
             var buildConfigurationFormElement =
                 dlg.AddTextbox("Build parameters:", solutionToWork.BuildConfiguration, null, null, fieldwidth);
-            var extensionFormElement = dlg.AddTextbox("TF parameters:", solutionToWork.TfExcecuteParemeters,
+            var tfParametersFormElement = dlg.AddTextbox("TF parameters:", solutionToWork.TfExcecuteParemeters,
                 "Overwrites system settings for TFS restore", null, fieldwidth);
             var nugetCliParameterFormElement = dlg.AddTextbox("Nuget parameters:", solutionToWork.NugetCliArguments,
                 "Overwrites system settings for Nuget restore", null, fieldwidth);
@@ -600,7 +598,7 @@ namespace Releaser.ViewModel
                 solutionToWork.SlnCompletePath =
                     Helper.ReplacementHelper.ReplaceVariables(slnFileFormElement.Path);
                 solutionToWork.BuildConfiguration = buildConfigurationFormElement.Text;
-                solutionToWork.TfExcecuteParemeters = extensionFormElement.Text;
+                solutionToWork.TfExcecuteParemeters = tfParametersFormElement.Text;
                 solutionToWork.NugetCliArguments = nugetCliParameterFormElement.Text;
                 // Empty or unparsable text stores 1. A parsed number is stored as typed.
                 solutionToWork.CompileRetries =
@@ -1371,12 +1369,12 @@ namespace Releaser.ViewModel
             _addPreBuildShellExecution ??= new RelayCommand(AddPreBuildShellExecution_Execute, () => true);
 
         /// <summary>
-        /// ShellExecutionHelper.ManageCopyOperation edits a ShellExecution here. The step is
+        /// ShellExecutionHelper.ManageShellExecution edits a ShellExecution here. The step is
         /// appended only when it returns true.
         /// </summary>
         private void AddPreBuildShellExecution_Execute()
         {
-            var res = ShellExecutionHelper.ManageCopyOperation(out ShellExecution shellExcecution);
+            var res = ShellExecutionHelper.ManageShellExecution(out ShellExecution shellExcecution);
             if (res)
             {
                 if (this.Settings.ShellExecutionSettings.PreBuildExecutions == null)
@@ -1396,7 +1394,7 @@ namespace Releaser.ViewModel
         /// </summary>
         private void ModifyPreBuildShellExecutions_Execute()
         {
-            if (ShellExecutionHelper.ManageCopyOperation(out ShellExecution shellExecution
+            if (ShellExecutionHelper.ManageShellExecution(out ShellExecution shellExecution
             , SelectedPreBuildShellExecution))
             {
                 if (this.Settings.ShellExecutionSettings.PreBuildExecutions == null)
@@ -1554,7 +1552,7 @@ namespace Releaser.ViewModel
         /// </summary>
         private void AddPostBuildShellExecution_Execute()
         {
-            var res = ShellExecutionHelper.ManageCopyOperation(out ShellExecution shellExcecution);
+            var res = ShellExecutionHelper.ManageShellExecution(out ShellExecution shellExcecution);
             if (res)
             {
                 if (this.Settings.ShellExecutionSettings.PostBuildExecutions == null)
@@ -1573,7 +1571,7 @@ namespace Releaser.ViewModel
         /// </summary>
         private void ModifyPostBuildShellExecutions_Execute()
         {
-            if (ShellExecutionHelper.ManageCopyOperation(out ShellExecution shellExecution
+            if (ShellExecutionHelper.ManageShellExecution(out ShellExecution shellExecution
             , SelectedPostBuildShellExecution))
             {
                 if (this.Settings.ShellExecutionSettings.PostBuildExecutions == null)
