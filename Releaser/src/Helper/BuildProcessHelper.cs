@@ -644,7 +644,7 @@ namespace Releaser.Helper
                 {
                     // Per-solution TF arguments win over the system defaults. An empty string
                     // counts as unset.
-                    var angespastesAutoMerge = string.IsNullOrEmpty(solution.TfExcecuteParemeters)
+                    var tfArguments = string.IsNullOrEmpty(solution.TfExcecuteParemeters)
                         ? SettingsHelper.SystemSettings.TfExcecuteParemeters
                         : solution.TfExcecuteParemeters;
                     using var process = new Process
@@ -652,7 +652,7 @@ namespace Releaser.Helper
                         StartInfo = new ProcessStartInfo
                         {
                             FileName = tfPath,
-                            Arguments = $"get {angespastesAutoMerge} \"{ReplacementHelper.ReplaceWildcards(solution.SolutionPath, settings)}\"",
+                            Arguments = $"get {tfArguments} \"{ReplacementHelper.ReplaceWildcards(solution.SolutionPath, settings)}\"",
                             WorkingDirectory = ReplacementHelper.ReplaceWildcards(solution.SolutionPath, settings),
                             UseShellExecute = false,
                             RedirectStandardOutput = true,

@@ -45,7 +45,7 @@ namespace Releaser.Helper
                 string.Join(";", copyOperation.SourceFiles), "Files seperated by ;", true);
             var selectorFolderToCopy = dialog.AddPathSelector("Folder to copy", PathSelectorType.Folder,
                 string.Join(";", new[] {copyOperation.SourceFolder}), null, true);
-            var chkBoxCopyAsZipActivated = dialog.AddCheckbox("Extract zipfile:", copyOperation.ExtractZipFile);
+            var chkboxExtractZipFile = dialog.AddCheckbox("Extract zipfile:", copyOperation.ExtractZipFile);
             var passwordBoxZipPassword = dialog.AddPasswordBox("Password:", copyOperation.ArchivePassword);
             var txtboxPathInArchive = dialog.AddTextbox("Path in archive:", copyOperation.PathInsideArchive);
             var chbxExtractRelative = dialog.AddCheckbox("Relative path extr.:", copyOperation.ExtractRelative);
@@ -76,7 +76,7 @@ namespace Releaser.Helper
                 copyOperation.SourceFolder = ReplacementHelper.ReplaceVariables(selectorFolderToCopy.Path);
                 copyOperation.Excludes = txtboxExcludes.Text;
                 copyOperation.IsPostZipOperation = (chbxPostZip.Checked == true);
-                copyOperation.ExtractZipFile = (chkBoxCopyAsZipActivated.Checked == true);
+                copyOperation.ExtractZipFile = (chkboxExtractZipFile.Checked == true);
                 copyOperation.ArchivePassword = passwordBoxZipPassword.Password;
                 copyOperation.PathInsideArchive = txtboxPathInArchive?.Text;
                 copyOperation.ArchiveSearchCriteria = txtboxArchiveCriteria?.Text;
@@ -494,14 +494,14 @@ namespace Releaser.Helper
             logHelper.AddLog($"Starting to create content file",LogType.Detail);
             var fileList = new List<SingleFileInfo>();
 
-            var destinationFolder = ReplacementHelper.ReplaceWildcards(zipOperation.SourceFolder, settings);
+            var sourceFolder = ReplacementHelper.ReplaceWildcards(zipOperation.SourceFolder, settings);
             // The content file sits next to the zip, with ".zip" removed and ".content.xml"
             // appended. For example, "out\rel.zip" becomes "out\rel.content.xml". It takes the zip's
             // resolved path, so a time token gives both files the same value.
             var fileName = destinationFile.Replace(".zip", string.Empty)+".content.xml";
-            if (!string.IsNullOrWhiteSpace(destinationFolder) && Directory.Exists(destinationFolder))
+            if (!string.IsNullOrWhiteSpace(sourceFolder) && Directory.Exists(sourceFolder))
             {
-                Directory.GetFiles(destinationFolder, "*.*", SearchOption.AllDirectories).ForEach(x =>
+                Directory.GetFiles(sourceFolder, "*.*", SearchOption.AllDirectories).ForEach(x =>
                 {
                     fileList.Add(new SingleFileInfo
                     {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using DevExpress.Mvvm.Native;
-using DevExpress.Xpf.Core;
 using EAS.DevExpressGenericDialogs.Dialogs;
 using EAS.DevExpressGenericDialogs.Helper;
 using EasDataTransfer.DTO.Common;
@@ -66,7 +65,7 @@ namespace Releaser.Helper
                 var inputDialog = new FormDialog("Nuget Version", "Please enter the Nuget Version to be published (eg. 1.0.0)");
                 var versionStringTextboxElement = inputDialog.AddTextbox("Version String", null, "eg. 1.0.0", null, 200);
 
-                if (((DXDialog)inputDialog).ShowDialog(System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.OK)
+                if (inputDialog.ShowDialog(System.Windows.MessageBoxButton.OKCancel) == System.Windows.MessageBoxResult.OK)
                 {
                     // new Version throws on text that is not a valid version, such as "1" or
                     // "abc"; the exception is not caught here.
@@ -99,14 +98,14 @@ namespace Releaser.Helper
             // Clears earlier packages so only the newly packed file is present in the folder.
             new DirectoryInfo(nugetTempDirectory).GetFiles().ForEach(x => x.Delete());
 
-            var startupUrls = new Dictionary<string, string>();
+            var nugetCommands = new Dictionary<string, string>();
 
             // Dictionary enumeration order follows insertion here, so packing always runs before
             // publishing.
-            startupUrls.Add("Packing Nuget", $"pack \"{ReplacementHelper.ReplaceWildcards(nugetSetting.NuspecPath, settings)}\" -Version {version.ToString(3)} -OutputDirectory \"{nugetTempDirectory}\" ");
-            startupUrls.Add("Publishing Nuget", $"push \"{nugetFilePath}\"   -Source  \"{nugetSetting.NugetServerAdress}\" -ApiKey \"{nugetSetting.PublishApiKey}\"  ");
+            nugetCommands.Add("Packing Nuget", $"pack \"{ReplacementHelper.ReplaceWildcards(nugetSetting.NuspecPath, settings)}\" -Version {version.ToString(3)} -OutputDirectory \"{nugetTempDirectory}\" ");
+            nugetCommands.Add("Publishing Nuget", $"push \"{nugetFilePath}\"   -Source  \"{nugetSetting.NugetServerAdress}\" -ApiKey \"{nugetSetting.PublishApiKey}\"  ");
 
-            foreach (var kv in startupUrls)
+            foreach (var kv in nugetCommands)
             {
                 using var process = new Process
                 {

@@ -54,16 +54,16 @@ namespace Releaser.Helper
             foreach (var projectFile in GetAppProjectFiles(settings))
             {
                 var xdoc = XDocument.Load(projectFile);
-                var packagesConfig = xdoc.Root
+                var packageReferences = xdoc.Root
                     ?.Descendants("PackageReference").ToList();
 
                 // Files without any PackageReference are not queued for saving.
-                if (packagesConfig == null || !packagesConfig.Any()) continue;
+                if (packageReferences == null || !packageReferences.Any()) continue;
 
                 // ref changesCount is captured by the lambda. This is allowed because ForEach
                 // takes a delegate that receives a plain value, and the ref parameter is forwarded
                 // inside it.
-                packagesConfig.ForEach(x => CompareAndUpdateProject(nugetDict, changesList, x, projectFile, settings, ref changesCount));
+                packageReferences.ForEach(x => CompareAndUpdateProject(nugetDict, changesList, x, projectFile, settings, ref changesCount));
                 data.XdocsToSave.Add(new XdocToSave(xdoc, projectFile));
             }
 

@@ -315,7 +315,7 @@ namespace Releaser.Helper
                     {
                         var id = packageReference?.Attribute("id")?.Value;
                         var version = packageReference?.Attribute("version")?.Value;
-                        var targetVersion = packageReference?.Attribute("targetFramework")?.Value;
+                        var targetFramework = packageReference?.Attribute("targetFramework")?.Value;
 
                         if (string.IsNullOrWhiteSpace(id) || string.IsNullOrWhiteSpace(version)) continue;
 
@@ -329,7 +329,7 @@ namespace Releaser.Helper
                         }
                         else
                         {
-                            projectFileDependecies.Add(id, new NuspecDependency(id, version, targetVersion, Path.GetFileName(file), PackageSource.PackageConfig));
+                            projectFileDependecies.Add(id, new NuspecDependency(id, version, targetFramework, Path.GetFileName(file), PackageSource.PackageConfig));
                         }
                     }
                 }

@@ -175,9 +175,9 @@ namespace Releaser.Helper
         /// <summary>
         /// Null or unknown sources map to PackageConfig.
         /// </summary>
-        private static NugetPackageVersion.PackageSource ConvertSourceType(PackageSource? valueDependencyType)
+        private static NugetPackageVersion.PackageSource ConvertSourceType(PackageSource? packageSource)
         {
-            switch (valueDependencyType)
+            switch (packageSource)
             {
                 case PackageSource.PackageConfig:
                     return NugetPackageVersion.PackageSource.PackageConfig;

@@ -31,16 +31,16 @@ namespace Releaser.Helper
         /// least one plain entry. For example, ["*.dll", "bin"] keeps "bin\\x.dll" but not
         /// "obj\\x.dll".
         /// </summary>
-        public static IQueryable<string> FilterForType(this IQueryable<string> queryable, IList<string> excludes)
+        public static IQueryable<string> FilterForType(this IQueryable<string> queryable, IList<string> fileTypes)
         {
-            if (excludes == null || !excludes.Any())
+            if (fileTypes == null || !fileTypes.Any())
                 return queryable;
 
-            var wildcards = excludes.Where(x=> x.StartsWith("*.")).Select(x => x.Replace("*", "")).ToList();
+            var wildcards = fileTypes.Where(x=> x.StartsWith("*.")).Select(x => x.Replace("*", "")).ToList();
             if (wildcards.Any())
                 queryable = queryable.Where(x=> wildcards.Any(y => x.ToLowerInvariant().EndsWith(y.ToLowerInvariant())));
 
-            var includeStrings = excludes.Where(x => !x.StartsWith("*.")).ToList();
+            var includeStrings = fileTypes.Where(x => !x.StartsWith("*.")).ToList();
             if (includeStrings.Any())
                 queryable = queryable.Where(x => includeStrings.Any(y => x.ToLowerInvariant().Contains(y.ToLowerInvariant())));
 

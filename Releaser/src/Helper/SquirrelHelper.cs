@@ -98,7 +98,7 @@ namespace Releaser.Helper
                 Directory.CreateDirectory(packFolder);
 
             string nuspecFile = ReplacementHelper.ReplaceWildcards(settingsSquirrel.PathToNuspec, settings);
-            string nugetExeFile = settings.NugetCliPathEnabled ? ReplacementHelper.ReplaceWildcards(settings.NugetCliPath, settings) : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NugetCLI");
+            string nugetCliFolder = settings.NugetCliPathEnabled ? ReplacementHelper.ReplaceWildcards(settings.NugetCliPath, settings) : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NugetCLI");
 
             XDocument nuspecDoc = XDocument.Load(nuspecFile);
             List<string> nuspecFilesPath = GetElements(nuspecDoc, "file")
@@ -114,7 +114,7 @@ namespace Releaser.Helper
             Process p = new Process();
             p.StartInfo = new ProcessStartInfo
             {
-                FileName = Path.Combine(nugetExeFile.AddTrailingSlashes(), "nuget.exe"),
+                FileName = Path.Combine(nugetCliFolder.AddTrailingSlashes(), "nuget.exe"),
                 Arguments = $"pack \"{nuspecFile}\" -Version {version?.ToString(3)} -OutputDirectory \"{packagesPath.TrimEnd('\\')}\" ",
                 WorkingDirectory = packFolder,
                 UseShellExecute = false,
