@@ -14,7 +14,7 @@ namespace Releaser.Model.Settings
 
   /// <summary>
   /// A single file to sign at a chosen time; FilePath starts null and SigningTime defaults to
-  /// before the build.
+  /// Build.
   /// </summary>
   [Serializable]
   public class StaticSignFile
@@ -43,7 +43,7 @@ namespace Releaser.Model.Settings
     public override string ToString()
     {
       // Renders as "x path:time" when active and "- path:time" otherwise, e.g. "x
-      // C:\a.dll:BeforeBuild".
+      // C:\a.dll:Build".
       return $"{(this.Active ? "x" : "-")} {this.FilePath}:{this.SigningTime}";
     }
   }

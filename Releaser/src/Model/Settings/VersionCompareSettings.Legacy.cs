@@ -278,16 +278,16 @@ namespace Releaser.Model.Settings
         /// <summary>
         /// Same rules as AddProjectToIgnore, applied to the fixed-version list.
         /// </summary>
-        public void AddProjectToFix(string ignoreString)
+        public void AddProjectToFix(string projectToFix)
         {
             if (this.FixedProjectFileNamesForNugetSetterCsv == null)
             {
-                this.FixedProjectFileNamesForNugetSetterCsv = ignoreString;
+                this.FixedProjectFileNamesForNugetSetterCsv = projectToFix;
 
             }
-            else if (!this.FixedProjectFileNamesForNugetSetterList.Contains(ignoreString))
+            else if (!this.FixedProjectFileNamesForNugetSetterList.Contains(projectToFix))
             {
-                this.FixedProjectFileNamesForNugetSetterCsv += $",{ignoreString}";
+                this.FixedProjectFileNamesForNugetSetterCsv += $",{projectToFix}";
             }
         }
 
