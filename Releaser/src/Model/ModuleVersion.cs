@@ -126,8 +126,7 @@ namespace Releaser.Model
 
         public override string ToString()
         {
-            string val = Major.ToString() + "." + Minor.ToString() + "." + Build.ToString() + "." + Revision.ToString();
-            return val;
+            return Major.ToString() + "." + Minor.ToString() + "." + Build.ToString() + "." + Revision.ToString();
         }
 
         public string ToString(int fieldCount)

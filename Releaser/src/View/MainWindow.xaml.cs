@@ -28,8 +28,8 @@ namespace Releaser.View
             // UI changes are posted back through Dispatcher.
             Task.Factory.StartNew(() =>
             {
-                var updateAvailable = SettingsHelper.SquirrelUpdateHelper.CheckForUpdate(out var returnParameter);
-                if (updateAvailable.Successful && returnParameter.NewVersionAvailable)
+                var updateInformation = SettingsHelper.SquirrelUpdateHelper.CheckForUpdate(out var returnParameter);
+                if (updateInformation.Successful && returnParameter.NewVersionAvailable)
                 {
 
                     Dispatcher?.BeginInvoke(new Action(() =>

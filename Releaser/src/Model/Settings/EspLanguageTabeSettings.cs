@@ -34,7 +34,7 @@ namespace Releaser.Model.Settings
         /// <summary>
         /// Defaults to an all-zero Guid until a product is chosen.
         /// </summary>
-        public Guid ProductID { get; set; } = Guid.Parse("00000000-0000-0000-0000-000000000000");
+        public Guid ProductID { get; set; } = Guid.Empty;
         public LocalizationExportType ExportType { get; set; } = LocalizationExportType.XmlWithoutText;
 
         public string LanguageFilePath { get; set; }

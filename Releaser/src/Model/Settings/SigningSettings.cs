@@ -74,8 +74,7 @@ namespace Releaser.Model.Settings
       {
         // Split keeps spaces and drops empty entries: "exe, dll," gives ["exe", " dll"]. A null
         // FileTypes gives a null list.
-        var l = FileTypes?.Split(',', StringSplitOptions.RemoveEmptyEntries);
-        return l?.ToList();
+        return FileTypes?.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
       }
       // A null or empty list stores null rather than "", so reading back gives null. ["exe","dll"]
       // gives "exe,dll".

@@ -157,10 +157,10 @@ namespace Releaser.Model.Settings
       ProjectFilesToIgnoreForNugetSetterCsv = string.Join(",", toSet.OrderBy(x => x));
     }
 
-    public void AddProjectToFix(string ignoreString)
+    public void AddProjectToFix(string projectToFix)
     {
       List<string>? toSet = FixedProjectFileNamesForNugetSetterList.ToList();
-      if (toSet?.Contains(ignoreString) != true) toSet.Add(ignoreString);
+      if (toSet?.Contains(projectToFix) != true) toSet.Add(projectToFix);
       FixedProjectFileNamesForNugetSetterCsv = string.Join(",", toSet.OrderBy(x => x));
     }
   }
