@@ -37,7 +37,6 @@ namespace SerializeHelper
 
         public T LoadSettings(SettingsBackupFile backupFile = null)
         {
-            T settings = default(T);
             switch (_settingsFileType)
             {
                 case SettingsFileType.XML:
@@ -71,7 +70,7 @@ namespace SerializeHelper
 
             }
 
-            return settings;
+            return default;
         }
 
         public void SaveSettings(T settings)
@@ -173,13 +172,12 @@ namespace SerializeHelper
 
         public T ImportSettings(Func<ImportSettingsParamters, ImportSettingsReturnParamters> onImportSettings)
         {
-            T settings = default(T);
-            var dlgResult = new ImportSettingsParamters()
+            var importSettingsDlgParams = new ImportSettingsParamters()
             {
                 DefaultExt = ".bak",
                 Filter = "Backup files (*.bak)|*.bak"
             };
-            var open = onImportSettings?.Invoke(dlgResult);
+            var open = onImportSettings?.Invoke(importSettingsDlgParams);
 
             if (open?.Success ?? false)
             {
@@ -217,7 +215,7 @@ namespace SerializeHelper
                 }
             }
 
-            return settings;
+            return default;
         }
 
         public int? NumberOfSettingsBackups { get; set; } = 10;

@@ -110,8 +110,7 @@ namespace SerializeHelper
                 if (!serializeResult.Successful)
                     return serializeResult;
 
-                var encodedString = Encode(bytes);
-                cryptedString = encodedString;
+                cryptedString = Encode(bytes);
                 return new OperationResult();
             }
             catch (Exception ex)

@@ -20,11 +20,11 @@ namespace SerializeHelper
         /// Serializes a datatable to a binary byte array.
         /// <para>Take a look into <see cref="AdoNetHelper"/> for more details.</para>
         /// </summary>
-        /// <param name="dataSet"></param>
+        /// <param name="dataTable"></param>
         /// <returns></returns>
-        public static byte[] SerializeToBinaryByteArray(this DataTable dataSet)
+        public static byte[] SerializeToBinaryByteArray(this DataTable dataTable)
         {
-            return AdoNetHelper.SerializeDataTable(dataSet);
+            return AdoNetHelper.SerializeDataTable(dataTable);
         }
 
         /// <summary>

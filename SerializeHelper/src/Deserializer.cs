@@ -707,8 +707,8 @@ namespace SerializeHelper
             stream.Position = 0;
             options = options ?? new GenericDeserializeOptions();
             var result = new T();
-            BindingFlags fields = BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic;
-            var props = typeof(T).GetProperties(fields);
+            BindingFlags bindingFlags = BindingFlags.Public | BindingFlags.Instance | BindingFlags.NonPublic;
+            var props = typeof(T).GetProperties(bindingFlags);
             try
             {
                 XDocument doc = XDocument.Load(stream);
@@ -740,9 +740,9 @@ namespace SerializeHelper
                                 }
                                 else
                                 {
-                                    TypeConverter sm = TypeDescriptor.GetConverter(propertyInfo.PropertyType);
-                                    var sPropBla = sm.ConvertFrom(matchingProp.Value);
-                                    propertyInfo.SetValue(result, sPropBla);
+                                    TypeConverter converter = TypeDescriptor.GetConverter(propertyInfo.PropertyType);
+                                    var sProp = converter.ConvertFrom(matchingProp.Value);
+                                    propertyInfo.SetValue(result, sProp);
                                 }
                             }
                             catch (Exception )
@@ -813,10 +813,10 @@ namespace SerializeHelper
                     try
                     {
                         var objString = matchingProp.ToString();
-                        Stream stream1 = GenerateStreamFromString(objString);
+                        Stream itemStream = GenerateStreamFromString(objString);
                        
-                        T sPropBla = OpenObjectFromXmlStreamGeneric<T>(stream1, out returnParameter, options);
-                        list.Add(sPropBla);
+                        T item = OpenObjectFromXmlStreamGeneric<T>(itemStream, out returnParameter, options);
+                        list.Add(item);
                     }
                     catch (Exception )
                     {
