@@ -31,9 +31,9 @@ namespace FileManagementHelper
         /// <typeparam name="T"></typeparam>
         /// <param name="filesToProgress">The files to progress.</param>
         /// <param name="destinationPath">The destination path.</param>
-        /// <param name="compressorSettings">The copy file settings.</param>
+        /// <param name="copyFileSettings">The copy file settings.</param>
         /// <returns>OperationResult.</returns>
-        public static OperationResult CopyMoveFiles<T>(IEnumerable<T> filesToProgress, string destinationPath, CopyFileSettings compressorSettings = null) where T : ICopyElement
+        public static OperationResult CopyMoveFiles<T>(IEnumerable<T> filesToProgress, string destinationPath, CopyFileSettings copyFileSettings = null) where T : ICopyElement
         {
             try
             {
@@ -47,9 +47,9 @@ namespace FileManagementHelper
 
                 // The write-access pre-check runs only when overwriting and CheckWriteAccess are
                 // both on. A failed check stops the whole operation before any copying starts.
-                if (compressorSettings != null &&
-                    compressorSettings.Overwrite &&
-                    compressorSettings.CheckWriteAccess)
+                if (copyFileSettings != null &&
+                    copyFileSettings.Overwrite &&
+                    copyFileSettings.CheckWriteAccess)
                 {
                     var result = FileAccessCheck.AllFilesWritable(copyElements);
                     if (result.Successful == false)
@@ -62,12 +62,12 @@ namespace FileManagementHelper
                 // through, not wrapped in overall progress.
                 if (copyElements.Count() == 1 && copyElements.First() is FileToCopy file)
                 {
-                    CopyFile(file.SourcePath, string.IsNullOrWhiteSpace(file.Destination) ? Path.Combine(destinationPath, Path.GetFileName(file.SourcePath)) : file.Destination, compressorSettings?.RemoveSource ?? false, compressorSettings?.Overwrite ?? false, progress =>
+                    CopyFile(file.SourcePath, string.IsNullOrWhiteSpace(file.Destination) ? Path.Combine(destinationPath, Path.GetFileName(file.SourcePath)) : file.Destination, copyFileSettings?.RemoveSource ?? false, copyFileSettings?.Overwrite ?? false, progress =>
                     {
-                        compressorSettings?.OnPercentCompleted?.Invoke(progress);
+                        copyFileSettings?.OnPercentCompleted?.Invoke(progress);
                     }, progress =>
                     {
-                        compressorSettings?.OnByteWritten?.Invoke(progress);
+                        copyFileSettings?.OnByteWritten?.Invoke(progress);
                     });
                     return new OperationResult();
                 }
@@ -89,8 +89,8 @@ namespace FileManagementHelper
                             string.IsNullOrWhiteSpace(currentFileToCopy.Destination)
                                 ? Path.Combine(destinationPath, Path.GetFileName(currentFileToCopy.SourcePath))
                                 : currentFileToCopy.Destination,
-                            compressorSettings?.RemoveSource ?? false,
-                            compressorSettings?.Overwrite ?? false,
+                            copyFileSettings?.RemoveSource ?? false,
+                            copyFileSettings?.Overwrite ?? false,
                             progress =>
                             {
                                 double currentCopyedByte = currentByte + progress.CurrentByte;
@@ -99,7 +99,7 @@ namespace FileManagementHelper
                                 var proz = Convert.ToInt32(Math.Round((currentCopyedByte * 100) / overallTotaBytes, 0));
                                 if (proz > currentPercent)
                                 {
-                                    compressorSettings?.OnPercentCompleted?.Invoke(new Progress()
+                                    copyFileSettings?.OnPercentCompleted?.Invoke(new Progress()
                                     {
                                         ByteTotal = overallTotaBytes,
                                         CurrentByte = currentCopyedByte,
@@ -107,7 +107,7 @@ namespace FileManagementHelper
                                         Percent = proz,
                                         TotalEntries = overallElements,
                                         SingleElementProgress = progress,
-                                        Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(currentFileToCopy.SourcePath)} overall " +
+                                        Message = (copyFileSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(currentFileToCopy.SourcePath)} overall " +
                                                   $"{proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)overallTotaBytes / 1024 / 1024, 2)}MB)"
                                     }
                                         );
@@ -115,7 +115,7 @@ namespace FileManagementHelper
                                 }
                             }, progress =>
                             {
-                                compressorSettings?.OnByteWritten?.Invoke(progress);
+                                copyFileSettings?.OnByteWritten?.Invoke(progress);
                             });
                         // Size was taken when the element was made, so a moved source need not
                         // exist any more at this point.
@@ -145,15 +145,15 @@ namespace FileManagementHelper
                             CopyFile(
                                 sourceFile,
                                 destFile,
-                                compressorSettings?.RemoveSource ?? false,
-                                compressorSettings?.Overwrite ?? false,
+                                copyFileSettings?.RemoveSource ?? false,
+                                copyFileSettings?.Overwrite ?? false,
                                 progress =>
                                 {
                                     double currentCopyedByte = currentByte + progress.CurrentByte;
                                     var proz = Convert.ToInt32(Math.Round((currentCopyedByte * 100) / overallTotaBytes, 0));
                                     if (proz > currentPercent)
                                     {
-                                        compressorSettings?.OnPercentCompleted?.Invoke(new Progress()
+                                        copyFileSettings?.OnPercentCompleted?.Invoke(new Progress()
                                         {
                                             ByteTotal = overallTotaBytes,
                                             CurrentByte = currentCopyedByte,
@@ -161,7 +161,7 @@ namespace FileManagementHelper
                                             Percent = proz,
                                             TotalEntries = overallElements,
                                             SingleElementProgress = progress,
-                                            Message = (compressorSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(sourceFile)} " +
+                                            Message = (copyFileSettings?.RemoveSource ?? false ? "Moving" : "Copying") + $" {Path.GetFileName(sourceFile)} " +
                                                       $"overall {proz}% ({Math.Round((decimal)(currentCopyedByte / 1024 / 1024), 2)}MB/{Math.Round((decimal)overallTotaBytes / 1024 / 1024, 2)}MB)"
                                         }
                                         );
@@ -171,12 +171,12 @@ namespace FileManagementHelper
                                     currentPercent = proz;
                                 }, progress =>
                             {
-                                compressorSettings?.OnByteWritten?.Invoke(progress);
+                                copyFileSettings?.OnByteWritten?.Invoke(progress);
                             });
                             currentByte += new FileInfo(destFile).Length;
                             currentElement++;
                         }
-                        if (compressorSettings?.RemoveSource == true) Directory.Delete(currentDirectoryToCopy.SourceDirectory, true);
+                        if (copyFileSettings?.RemoveSource == true) Directory.Delete(currentDirectoryToCopy.SourceDirectory, true);
                     }
                 }
 
