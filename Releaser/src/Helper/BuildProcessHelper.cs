@@ -597,9 +597,9 @@ namespace Releaser.Helper
 
         /// <summary>
         /// Fetches the latest sources with TF.exe for each active solution that has GetSourcecode
-        /// set. The out parameter is named build but holds this step's result.
+        /// set.
         /// </summary>
-        private static bool LoadSourceCode(Settings settings, LogHelper logHelper, out OperationResult build)
+        private static bool LoadSourceCode(Settings settings, LogHelper logHelper, out OperationResult operationResult)
         {
             foreach (var solution in settings.Solutions.Where(x => x.Active && x.GetSourcecode))
             {
@@ -617,7 +617,7 @@ namespace Releaser.Helper
                     "TF.exe");
                 if (!File.Exists(tfPath))
                 {
-                    build = new OperationResult(false,
+                    operationResult = new OperationResult(false,
                         "TF.exe not found, please check Settings and SystemSettings");
                     return false;
                 }
@@ -628,12 +628,11 @@ namespace Releaser.Helper
                 {
                     var wipeDir = ReplacementHelper.ReplaceWildcards(solution.SolutionPath, settings);
                     logHelper.AddLog($"Wiping directory: {wipeDir}");
-                    var p
-                        = ClearDirectory(wipeDir);
-                    if (!p.Successful)
+                    var clearResult = ClearDirectory(wipeDir);
+                    if (!clearResult.Successful)
                     {
                         logHelper.AddLog($"Wiping directory: {wipeDir}");
-                        build = p;
+                        operationResult = clearResult;
                         return false;
                     }
                 }
@@ -696,7 +695,7 @@ namespace Releaser.Helper
                                 $"Exit code from TF.exe war not 0 for Solution {solution.Name}. ({exitCode}). Do you wish to cuntinue?",
                                 "Warning", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
                         {
-                            build = new OperationResult(false, "Getting sourcecode not successful");
+                            operationResult = new OperationResult(false, "Getting sourcecode not successful");
                             return false;
                         }
                     }
@@ -705,7 +704,7 @@ namespace Releaser.Helper
                 logHelper.AddLog($"Successfuly got source code for {solution.Name}",LogType.Success);
             }
 
-            build = new OperationResult();
+            operationResult = new OperationResult();
             return true;
         }
 
