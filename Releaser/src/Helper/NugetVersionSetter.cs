@@ -124,7 +124,7 @@ namespace Releaser.Helper
 
                 if (Directory.Exists(replacedSolutionPath))
                 {
-                    var foldersPath =
+                    var filePaths =
                         Directory.GetFiles(replacedSolutionPath, "*.csproj", SearchOption.AllDirectories);
 
                     var ignoreList = settings.VersionCompareSettings.ProjectFilesToIgnoreForNugetSetterList;
@@ -132,7 +132,7 @@ namespace Releaser.Helper
                     // Matching is by exact file name, so case and folder path both count.
                     if (ignoreList.Any())
                     {
-                        foldersPath = foldersPath.Where(x =>
+                        filePaths = filePaths.Where(x =>
                             ignoreList.All(y => y != Path.GetFileName(x))).ToArray();
                     }
 
@@ -142,11 +142,11 @@ namespace Releaser.Helper
                     // removed its entries.
                     if (fixedList.Any())
                     {
-                        foldersPath = foldersPath.Where(x =>
+                        filePaths = filePaths.Where(x =>
                             fixedList.Any(y => y == Path.GetFileName(x))).ToArray();
                     }
 
-                    res.AddRange(foldersPath);
+                    res.AddRange(filePaths);
                 }
             }
 
@@ -163,7 +163,7 @@ namespace Releaser.Helper
 
                 if (Directory.Exists(replacedSolutionPath))
                 {
-                    var foldersPath =
+                    var filePaths =
                         Directory.GetFiles(replacedSolutionPath, "packages.config", SearchOption.AllDirectories);
 
                     // The same project-file lists filter packages.config files by name, so only
@@ -172,7 +172,7 @@ namespace Releaser.Helper
 
                     if (ignoreList.Any())
                     {
-                        foldersPath = foldersPath.Where(x =>
+                        filePaths = filePaths.Where(x =>
                             ignoreList.All(y => y != Path.GetFileName(x))).ToArray();
                     }
 
@@ -180,11 +180,11 @@ namespace Releaser.Helper
 
                     if (fixedList.Any())
                     {
-                        foldersPath = foldersPath.Where(x =>
+                        filePaths = filePaths.Where(x =>
                             fixedList.Any(y => y == Path.GetFileName(x))).ToArray();
                     }
 
-                    res.AddRange(foldersPath);
+                    res.AddRange(filePaths);
                 }
             }
 

@@ -118,7 +118,7 @@ namespace Releaser.Helper
                     // Auto versioning throws when the package is not found in any project or has
                     // conflicting versions, so one unresolved dependency aborts the whole
                     // generation before anything is saved.
-                    var version = x.AutoVersioning ? GetAssemblyVersion(x, settings, logHelper) : x.Version;
+                    var version = x.AutoVersioning ? GetDependencyVersion(x, settings, logHelper) : x.Version;
 
                     //if enabled the auto versioning will add and save the new version to settings
                     if (x.AutoVersioning)
@@ -236,7 +236,7 @@ namespace Releaser.Helper
         /// <param name="settings">The releaser settings file</param>
         /// <param name="logHelper">Logging helper to show infos</param>
         /// <returns></returns>
-        private static string GetAssemblyVersion(NuspecDependency nuspecDependency, Settings settings, LogHelper logHelper)
+        private static string GetDependencyVersion(NuspecDependency nuspecDependency, Settings settings, LogHelper logHelper)
         {
             var packageName = nuspecDependency.PackageId;
             logHelper.AddLog("Searching version for dependency " + packageName, LogType.Info);
@@ -337,7 +337,7 @@ namespace Releaser.Helper
 
             logHelper?.AddLog("Successfuly gathered Nuget version Infos", LogType.Log);
             // The result is sorted by package id. With no solutions or no references the
-            // dictionary is empty, which makes GetAssemblyVersion throw.
+            // dictionary is empty, which makes GetDependencyVersion throw.
             return projectFileDependecies.OrderBy(x => x.Key).ToDictionary(x => x.Key, x => x.Value);
         }
 

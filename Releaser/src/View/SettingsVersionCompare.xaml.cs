@@ -68,7 +68,7 @@ namespace Releaser.View
 
             // The prompt reuses the label of the enclosing layout item; outside a LayoutItem the
             // label part is empty.
-            var settings = new DXFolderBrowserDialog
+            var folderBrowserDialog = new DXFolderBrowserDialog
             {
                 Description =
                     $"Pick {(senderControl.Parent as DevExpress.Xpf.LayoutControl.LayoutItem)?.ActualLabel} folder",
@@ -78,10 +78,10 @@ namespace Releaser.View
             // Only an existing directory is preselected, so a missing folder does not become the
             // start path.
             if (senderControl.Text != null && Directory.Exists(senderControl.Text))
-                settings.SelectedPath = senderControl.Text;
+                folderBrowserDialog.SelectedPath = senderControl.Text;
 
-            if (settings.ShowDialog() == true)
-                senderControl.Text = settings.SelectedPath;
+            if (folderBrowserDialog.ShowDialog() == true)
+                senderControl.Text = folderBrowserDialog.SelectedPath;
         }
     }
 }

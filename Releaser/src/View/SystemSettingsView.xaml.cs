@@ -51,7 +51,7 @@ namespace Releaser.View
 
             // The prompt names the folder after the label of the enclosing layout item, or leaves
             // that part empty outside one.
-            var settings = new DXFolderBrowserDialog
+            var folderBrowserDialog = new DXFolderBrowserDialog
             {
                 Description =
                     $"Pick {(senderControl.Parent as DevExpress.Xpf.LayoutControl.LayoutItem)?.ActualLabel} folder",
@@ -62,10 +62,10 @@ namespace Releaser.View
             // This overwrites the SelectedPath set above only when the text names an existing
             // directory; otherwise the raw text stays as the start path.
             if (senderControl.Text != null && Directory.Exists(senderControl.Text))
-                settings.SelectedPath = senderControl.Text;
+                folderBrowserDialog.SelectedPath = senderControl.Text;
 
-            if (settings.ShowDialog() == true)
-                senderControl.Text = settings.SelectedPath;
+            if (folderBrowserDialog.ShowDialog() == true)
+                senderControl.Text = folderBrowserDialog.SelectedPath;
         }
 
         private void PickSignToolPath_OnDefaultButtonClick(object sender, RoutedEventArgs e)
@@ -73,7 +73,7 @@ namespace Releaser.View
             if (e.Source is not ButtonEdit senderControl)
                 return;
 
-            var settings = new OpenFileDialog
+            var openFileDialog = new OpenFileDialog
             {
                 DefaultExt = "*.exe",
                 Filter = "Windows Signtool|signtool.exe",
@@ -81,12 +81,12 @@ namespace Releaser.View
             };
 
             if (senderControl.Text != null && File.Exists(senderControl.Text))
-                settings.FileName = senderControl.Text;
+                openFileDialog.FileName = senderControl.Text;
 
             // The picked path goes through ReplacementHelper.ReplaceVariables before it is stored,
             // so the field does not hold the raw dialog result.
-            if (settings.ShowDialog() == true)
-                senderControl.Text = ReplacementHelper.ReplaceVariables(settings.FileName);
+            if (openFileDialog.ShowDialog() == true)
+                senderControl.Text = ReplacementHelper.ReplaceVariables(openFileDialog.FileName);
         }
     }
 }
