@@ -15,12 +15,12 @@ namespace SerializeHelper
         public static string CalculateMD5(string filepath)
         {
             if (!File.Exists(filepath)) return null;
-            using (var md5Add = MD5.Create())
+            using (var md5 = MD5.Create())
             {
-                using (var streamAdd = File.OpenRead(filepath))
+                using (var stream = File.OpenRead(filepath))
                 {
-                    var hashAdd = md5Add.ComputeHash(streamAdd);
-                    return BitConverter.ToString(hashAdd).Replace("-", "").ToLowerInvariant();
+                    var hash = md5.ComputeHash(stream);
+                    return BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant();
                 }
             }
         }
